@@ -1,0 +1,11 @@
+namespace Velveno.Hunter.Controls;
+
+/// <inheritdoc />
+public class FontIconLabel : Label
+{
+    /// <inheritdoc />
+    public FontIconLabel()
+    {
+
+    }
+}

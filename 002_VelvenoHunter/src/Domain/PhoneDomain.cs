@@ -1,0 +1,61 @@
+using PhoneNumbers;
+using System.Collections.ObjectModel;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Velveno.Hunter.Domain;
+
+public class CountryPhone
+{
+    public string Value { get; set; }
+    public string Text { get; set; }
+}
+
+public class PhoneDomain
+{
+    /// <summary>
+    /// Builds the list on a worker thread, with one entry per region supported by libphonenumber.
+    /// </summary>
+    public Task<ObservableCollection<CountryPhone>> GetPhoneCountries() =>
+        Task.Run(() =>
+        {
+            var phoneUtil = PhoneNumberUtil.GetInstance();
+            var regions = new ObservableCollection<CountryPhone>();
+
+            // get all TLDs from SupportedRegions
+            var tldKeys = phoneUtil.GetSupportedRegions();
+
+            // use PhoneNumberUtil.getCountryCodeForRegion to get phone code for every TLD
+            foreach (var t in tldKeys)
+            {
+                var countryCode = phoneUtil.GetCountryCodeForRegion(t);
+
+                regions.Add(new CountryPhone
+                {
+                    Value = $"+{countryCode}",
+                    Text = $"{t} +{countryCode}"
+                });
+            }
+
+            return regions;
+        });
+
+    public bool PhoneNumberIsNotValid(string phoneNumber)
+    {
+        try
+        {
+            var phoneUtil = PhoneNumberUtil.GetInstance();
+            // The empty default region means only numbers in international form with a leading +
+            // can be parsed, and any other input throws.
+            var parsedNumber = phoneUtil.Parse(phoneNumber, "");
+
+            var regionCode = phoneUtil.GetRegionCodeForNumber(parsedNumber);
+            // Despite the method's name, this returns true when the number is valid, and false
+            // when it is invalid or cannot be parsed.
+            return phoneUtil.IsValidNumberForRegion(parsedNumber, regionCode);
+        }
+        catch (NumberParseException)
+        {
+            return false;
+        }
+    }
+}

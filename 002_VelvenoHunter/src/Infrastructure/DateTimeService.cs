@@ -1,0 +1,13 @@
+namespace Velveno.Hunter.Infrastructure
+{
+    /// <summary>
+    /// Local clock behind an interface so callers can substitute the time.
+    /// </summary>
+    public class DateTimeService : IDateTimeService
+    {
+        public DateTime GetDateTime()
+        {
+            return DateTime.Now;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using CommunityToolkit.Mvvm.Input;
+
+namespace Velveno.Hunter.Presenter.Base;
+
+/// <summary>
+/// Wraps another loading handler and also gates a command. Command must be assigned before
+/// StartLoading or StopLoading is called.
+/// </summary>
+public class CanExecuteLoader : Infrastructure.ILoadingHandler
+{
+    readonly Infrastructure.ILoadingHandler loadingHandler;
+    bool canExecute = true;
+
+    public CanExecuteLoader(Infrastructure.ILoadingHandler loadingHandler)
+    {
+        this.loadingHandler = loadingHandler;
+    }
+
+    public IAsyncRelayCommand Command { get; set; } = null;
+
+    public void StartLoading()
+    {
+        // The inner handler may be null. The overlay is then skipped, but the gate still toggles.
+        loadingHandler?.StartLoading();
+        this.canExecute = false;
+        // This call only re-evaluates CanExecute and returns its result.
+        this.Command.CanExecute(null);
+    }
+
+    public void StopLoading()
+    {
+        loadingHandler?.StopLoading();
+        this.canExecute = true;
+        this.Command.CanExecute(null);
+    }
+
+    public bool CanExecute()
+    {
+        return this.canExecute;
+    }
+}

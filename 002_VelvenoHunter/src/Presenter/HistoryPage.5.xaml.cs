@@ -1,0 +1,11 @@
+using Android.Runtime;
+using DordeVan.Mobile.Maui.Presenter;
+using Velveno.Hunter.Domain.Infrastructure.HistoryDeclaration;
+using Velveno.Hunter.Viewmodels;
+
+
+namespace Velveno.Hunter.Presenter;
+
+public partial class HistoryPage : HunterPageBase<HistoryViewModel>
+{
+}

@@ -1,0 +1,15 @@
+using Microsoft.Maui.Controls.Xaml;
+
+namespace Velveno.Hunter.Presenter.Infrastructure;
+
+[XamlFilePath("Infrastructure/HuntingModPickerResources.xaml")]
+public partial class HuntingModPickerResources : ResourceDictionary
+{
+	/// <summary>
+	/// Loads the dictionary entries declared in the matching XAML file.
+	/// </summary>
+	public HuntingModPickerResources()
+	{
+		InitializeComponent();
+	}
+}

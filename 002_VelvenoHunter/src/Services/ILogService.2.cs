@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+namespace Velveno.Hunter.Services;
+
+public interface ILogService
+{
+    /// <summary>
+    /// Must run before errors or events are tracked.
+    /// </summary>
+    void Start(string crashReportKey);
+
+    /// <summary>
+    /// Tags later reports with the login.
+    /// </summary>
+    void SetUserId(string login);
+
+    void TrackError(Exception exception, IDictionary<string, string> properties = null);
+
+    void TrackEvent(string name, IDictionary<string, string> properties = null);
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace Velveno.Hunter.Services;
+
+/// <summary>
+/// Platform-neutral logging surface. The properties dictionaries are optional key-value context.
+/// </summary>
+public interface ILogService
+{
+    void Start(string crashReportKey);
+
+    void SetUserId(string login);
+
+    void TrackError(Exception exception, IDictionary<string, string> properties = null);
+
+    void TrackEvent(string name, IDictionary<string, string> properties = null);
+}

@@ -1,0 +1,56 @@
+using Newtonsoft.Json;
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Velveno.Identity.Api.Client
+{
+  /// <summary>
+  /// Holds account removal requiring the user's own token and password.
+  /// </summary>
+  public class UserClient : IUserClient
+	{
+		private readonly HttpClient httpClient;
+
+    public UserClient(HttpClient httpClient)
+		{
+			this.httpClient = httpClient;
+		}
+
+		public async Task<DeleteUserResultCode> DeleteUser(string token, string username, DateTime birthday, string password)
+		{
+			// Like AuthenticateClient, this overwrites the shared HttpClient's default header for
+			// later requests too.
+			httpClient.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse($"bearer {token}");
+
+      // Builds the same "login-yyyy-MM-dd" username used for hunter sign-in.
+      var clientId = $"{username}-{birthday:yyyy-MM-dd}";
+      var userDelete = new
+      {
+        ClientId = clientId,
+        CurrentHash = password,
+        Type = "hunter"
+      };
+
+      var requestContent = JsonConvert.SerializeObject(userDelete);
+
+      var response = await httpClient.PostAsync("/user/delete", new StringContent(requestContent, Encoding.UTF8, "application/json"));
+			// Only 200 and 401 are told apart; every other status, including other success codes,
+			// maps to Error.
+			switch (response.StatusCode)
+			{
+				case HttpStatusCode.OK:
+					return DeleteUserResultCode.Ok;
+
+				case HttpStatusCode.Unauthorized:
+					return DeleteUserResultCode.Unauthorized;
+
+				default:
+					return DeleteUserResultCode.Error;
+			}
+		}
+  }
+}
