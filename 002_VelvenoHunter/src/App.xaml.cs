@@ -76,7 +76,7 @@ namespace Velveno.Hunter
                 case AuthStatus.Connected:
                     appStartService.EnterIntoTheApp<HomePage>(true);
                     break;
-                case AuthStatus.NeedToConnect:
+                case AuthStatus.NotConnected:
                     navigationService.Start<LoginPage>();
                     break;
                 default:

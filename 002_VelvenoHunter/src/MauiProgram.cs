@@ -3,7 +3,6 @@ using DordeVan.Mobile.Maui.Helpers;
 using DordeVan.Mobile.Maui.Presenter;
 using Velveno.Hunter.Api.Client;
 using Velveno.Hunter.Domain;
-using Velveno.Hunter.Handlers;
 using Velveno.Hunter.Helpers;
 using Velveno.Hunter.Infrastructure;
 using Velveno.Hunter.Presenter;
@@ -20,14 +19,16 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using SkiaSharp.Views.Maui.Controls.Hosting;
 using System.Net.Mime;
+using SQLite;
+using Microsoft.Maui.LifecycleEvents;
 using ZXing.Net.Maui.Controls;
 
 #if ANDROID
+using Velveno.Hunter.Handlers;
 using Firebase;
 using Android.OS;
 using Android.App;
 using Android.Content;
-using Microsoft.Maui.LifecycleEvents;
 using Microsoft.Maui.Controls.Handlers.Compatibility;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Controls.Compatibility.Platform.Android;
@@ -61,12 +62,14 @@ public static class MauiProgram
            .RegisterViewModels()
            .UseSkiaSharp();
 
+#if ANDROID
         builder.ConfigureMauiHandlers(handlers =>
         {
             handlers.AddHandler<Entry, CustomEntryHandler>();
         });
 
         RegisterHandlers();
+#endif
         var mauiApp = builder.BuildVelvenoApp();
 
         mauiApp.Services.GetService<ILogService>();
@@ -88,10 +91,10 @@ public static class MauiProgram
     public static MauiAppBuilder RegisterAppServices(this MauiAppBuilder mauiAppBuilder)
     {
         mauiAppBuilder.Services.AddSingleton<ILogService, LogService>();
-        mauiAppBuilder.Services.AddSingleton(i => i.GetService<SynchroClientFactory>().Create());
-        mauiAppBuilder.Services.AddSingleton(i => i.GetService<AuthenticateClientFactory>().Create());
+        mauiAppBuilder.Services.AddSingleton<ISynchroClient>(i => (ISynchroClient)i.GetService<SynchroClientFactory>().Create());
+        mauiAppBuilder.Services.AddSingleton<IAuthenticateClient>(i => (IAuthenticateClient)i.GetService<AuthenticateClientFactory>().Create());
         mauiAppBuilder.Services.AddSingleton<IUserClient>(i => (IUserClient)i.GetService<UserClientFactory>().Create());
-        mauiAppBuilder.Services.AddSingleton(i => i.GetService<SQLiteFactory>().Create());
+        mauiAppBuilder.Services.AddSingleton<SQLiteAsyncConnection>(i => (SQLiteAsyncConnection)i.GetService<SQLiteFactory>().Create());
 
         mauiAppBuilder.Services.AddSingleton<AuthenticationService>();
 

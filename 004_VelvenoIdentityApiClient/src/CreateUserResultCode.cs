@@ -7,6 +7,7 @@ namespace Velveno.Identity.Api.Client
     {
         Success,
         NoHuntingTitleFound,
-        AlreadyDeletedInCurrentHuntingSeason
+        AlreadyDeletedInCurrentHuntingSeason,
+        CreatedUserIsNull
     }
 }

@@ -5,12 +5,10 @@ using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
+#if ANDROID
 using DordeVan.Mobile.Maui.Handler;
-using DordeVan.Mobile.Maui.Helpers.CommunityToolkitCustomers;
+#endif
 using DordeVan.Mobile.Maui.Infrastructure;
-using DordeVan.Mobile.Maui.Infrastructure.Resolver;
-using DordeVan.Mobile.Maui.Infrastructure.Thread;
-using DordeVan.Mobile.Maui.MarkupExtensions;
 using DordeVan.Mobile.Maui.Models.Config;
 using DordeVan.Mobile.Maui.Services;
 using Microsoft.Maui.Controls;
@@ -96,8 +94,10 @@ public static partial class MauiAppBuilderExtensions
     /// </summary>
     public static void UseBorderlessEntry()
     {
+#if ANDROID
         // Entry Focus
         EntryHandler.Mapper.PrependToMapping("BorderlessEntry", VelvenoCustomHandlers.HandlesBorderlessEntry);
+#endif
     }
 
     /// <summary>

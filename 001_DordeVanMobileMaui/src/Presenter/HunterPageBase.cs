@@ -1,6 +1,8 @@
 using System.ComponentModel;
+#if ANDROID
 using Android.Graphics;
 using Android.Views;
+#endif
 using CommunityToolkit.Maui.Behaviors;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -33,6 +35,7 @@ namespace DordeVan.Mobile.Maui.Presenter
         protected override async void OnAppearing()
         {
             // Change status bar
+#if ANDROID
             if (HasTranslucentStatusBar)
             {
                 Platform.CurrentActivity.Window.AddFlags(WindowManagerFlags.TranslucentStatus);
@@ -43,6 +46,7 @@ namespace DordeVan.Mobile.Maui.Presenter
                     Platform.CurrentActivity.Window.SetDecorFitsSystemWindows(HasTranslucentStatusBar);
             }
             else
+#endif
                 Behaviors.Add(new StatusBarBehavior
                 {
                     StatusBarColor = Colors.Transparent, StatusBarStyle = StatusBarStyle.DarkContent

@@ -1,6 +1,5 @@
 using DordeVan.Mobile.Maui.Services;
 using Velveno.Hunter.Api.Client;
-using Velveno.Hunter.Domain.Repositories.Interfaces;
 using Velveno.Hunter.Infrastructure;
 using Velveno.Hunter.Models;
 using Velveno.Hunter.Repositories;
@@ -118,7 +117,7 @@ public class DeclarationService
     {
         // When a foreground synchronization reports failure, the declaration is queued as an
         // upload task instead.
-        if (!await backgroundSynchro.SynchroAsync(runInBackground: false))
+        if (!await backgroundSynchro.SynchroAsync(false))
         {
             taskService.CreateUploadTask(declaration);
         }
@@ -235,17 +234,17 @@ public class DeclarationService
         // Set the pin color
         if(grouping.Level1Collective != null && grouping.TotalCollective >= grouping.Level1Collective)
         {
-            grouping.CollectivePin = CollectivePin.Red;
+            grouping.CollectivePin = CollectivePin.Warn;
         }
 
         if(grouping.Level2Collective != null && grouping.TotalCollective >= grouping.Level2Collective)
         {
-            grouping.CollectivePin = CollectivePin.Orange;
+            grouping.CollectivePin = CollectivePin.WarnCheck;
         }
 
         if(grouping.MaxCollective != null && grouping.TotalCollective >= grouping.MaxCollective)
         {
-            grouping.CollectivePin = CollectivePin.Black;
+            grouping.CollectivePin = CollectivePin.Blocked;
             grouping.CanHunting = false;
         }
 

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using DordeVan.Mobile.Maui.Helpers;
 using Velveno.Hunter.Api.Client;
 using Velveno.Hunter.Domain;
-using Velveno.Hunter.Resources.Strings;
 using Velveno.Hunter.Viewmodels;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Dispatching;
@@ -14,7 +13,7 @@ using System.Threading.Tasks;
 using static Velveno.Hunter.Api.Client.SynchroClient;
 
 namespace Velveno.Hunter.Infrastructure;
-public partial class BackgroundSynchro : ObservableObject, ILoadingHandler, ISynchronizationService
+public partial class BackgroundSynchro : ObservableObject, DordeVan.Mobile.Maui.Infrastructure.ILoadingHandler, ISynchronizationService
 {
     /// <summary>
     /// Raised after every sync that had a token, even when the sync call itself threw.

@@ -1,6 +1,4 @@
-using CommunityToolkit.Maui.Storage;
 using Velveno.Hunter.Api.Client;
-using Velveno.Hunter.Resources.Strings;
 using Velveno.Hunter.Services;
 using Velveno.Hunter.Viewmodels;
 using Microsoft.Maui.ApplicationModel;
@@ -28,7 +26,7 @@ public class FileManager : IFileManager
     /// Returns the two sample photos of a declaration from the sample folder, falling back to
     /// base64 values in preferences.
     /// </summary>
-    public (MemoryStream? firstFile, MemoryStream? secondFile) GetFiles(DeclarationPicture declaration)
+    public (MemoryStream? FirstFile, MemoryStream? SecondFile) GetFiles(DeclarationPicture declaration)
     {
         if (declaration == null)
         {

@@ -4,7 +4,6 @@ using SQLite;
 using System;
 using System.Net.Http.Headers;
 using Velveno.Hunter.Api.Client;
-using Velveno.Hunter.Resources.Strings;
 
 namespace Velveno.Hunter.Infrastructure;
 public class SynchroClientFactory

@@ -5,7 +5,7 @@ namespace Velveno.Hunter.Infrastructure;
 /// </summary>
 public static class TasksExctensions
 {
-    public static async Task LoadingHandler(this Task task, ILoadingHandler loadingHandler)
+    public static async Task LoadingHandler(this Task task, DordeVan.Mobile.Maui.Infrastructure.ILoadingHandler loadingHandler)
     {
         try
         {
@@ -19,7 +19,7 @@ public static class TasksExctensions
 
     }
 
-    public static async Task<T> LoadingHandler<T>(this Task<T> task, ILoadingHandler loadingHandler)
+    public static async Task<T> LoadingHandler<T>(this Task<T> task, DordeVan.Mobile.Maui.Infrastructure.ILoadingHandler loadingHandler)
     {
         try
         {

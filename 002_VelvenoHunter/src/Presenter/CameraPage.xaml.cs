@@ -1,5 +1,6 @@
 using CommunityToolkit.Maui.Views;
 using DordeVan.Mobile.Maui.Presenter;
+using Velveno.Hunter.Infrastructure;
 using Velveno.Hunter.Presenter.Controls;
 using Velveno.Hunter.Viewmodels.Pages;
 
@@ -52,7 +53,7 @@ public partial class CameraPage : HunterPageBase<CameraViewModel>
     {
         if (propertyName == nameof(ViewModel.Selection))
         {
-            if (ViewModel.Selection == SelectedWings.Left)
+            if (ViewModel.Selection == TwoChoicesSelection.LEFT)
             {
                 LeftWingButton.TextColor = Colors.White;
                 RightWingButton.TextColor = Colors.Grey;
@@ -64,7 +65,7 @@ public partial class CameraPage : HunterPageBase<CameraViewModel>
             }
             // A ScaleX of -1 mirrors the shape overlay horizontally, so one image serves both
             // sides.
-            if (ViewModel.CurrentSide == AwingsSide.LeftSide)
+            if (ViewModel.CurrentSide == SampleSide.LEFT)
                 WingsImageOverlay.ScaleX = -1;
             else
                 WingsImageOverlay.ScaleX = 1;
@@ -75,9 +76,9 @@ public partial class CameraPage : HunterPageBase<CameraViewModel>
     {
         switch (e.CameraAction)
         {
-            case SamplingCameraAction.TakePicture:
+            case SamplingCameraAction.CaptureCamera1:
             // Validating also triggers a fresh capture rather than reusing the previewed image.
-            case SamplingCameraAction.ValidatePicture:
+            case SamplingCameraAction.CaptureCamera2:
                 SamplingCamera.CaptureImage(CancellationToken.None);
                 break;
             case SamplingCameraAction.OpenCamera:

@@ -10,7 +10,6 @@ using Microsoft.Maui.Graphics;
 
 namespace Velveno.Hunter.Presenter;
 
-[XamlFilePath("Presenter/DeclarationPage.xaml")]
 public partial class DeclarationPage : HunterPageBase<DeclarationViewModel>
 {
     /// <summary>

@@ -3,7 +3,6 @@ using Velveno.Hunter.Viewmodels;
 
 namespace Velveno.Hunter.Presenter;
 
-[XamlFilePath("Presenter/DeclarationPage.xaml")]
 public partial class DeclarationPage : HunterPageBase<DeclarationViewModel>
 {
     /// <summary>
@@ -11,6 +10,12 @@ public partial class DeclarationPage : HunterPageBase<DeclarationViewModel>
     /// focus state.
     /// </summary>
     private Behaviors.CustomEntryBehavior entryBehavior;
+
+    // Assigned by InitializeComponent, which builds the view in code.
+    private StackLayout layout;
+    private Entry qtyEntry;
+    private Entry territoryEntry;
+
     public DeclarationPage(DeclarationViewModel viewmodel)
         : base(viewmodel)
     {

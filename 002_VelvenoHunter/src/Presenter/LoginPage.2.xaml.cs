@@ -1,4 +1,3 @@
-using DordeVan.Mobile.Maui.Constants;
 using DordeVan.Mobile.Maui.Presenter;
 using Velveno.Hunter.Presenter.Infrastructure;
 using Velveno.Hunter.Viewmodels;

@@ -7,6 +7,10 @@ public partial class LoginPage : HunterPageBase<LoginViewModel>
 {
 	LoginViewModel loginViewModel;
 
+	// Assigned by InitializeComponent, which builds the view in code.
+	Image BackgroundImage;
+	Label CguLabel;
+
 	public LoginPage(LoginViewModel viewmodel)
         : base(viewmodel)
 	{

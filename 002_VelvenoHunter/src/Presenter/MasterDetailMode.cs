@@ -9,5 +9,6 @@ public enum MasterDetailMode
     New,
     Edit,
     Filter,
-    Read
+    Read,
+    Simplified
 }

@@ -1,6 +1,5 @@
 using DordeVan.Mobile.Maui.Presenter;
-using Velveno.Hunter.Api.Client.DataContracts;
-using Velveno.Hunter.Api.Client.DataContracts.Responses;
+using Velveno.Hunter.Api.Client;
 using Velveno.Hunter.Presenter.Controls;
 using Velveno.Hunter.Viewmodels;
 
@@ -12,7 +11,7 @@ public partial class SpeciesPage : HunterPageBase<SpeciesViewModel>
     private SpeciesViewModel? _vm;
     #endregion
     #region Constructor
-    public SpeciesPage()
+    public SpeciesPage(SpeciesViewModel viewmodel) : base(viewmodel)
     {
         InitializeComponent();
     }
@@ -26,11 +25,12 @@ public partial class SpeciesPage : HunterPageBase<SpeciesViewModel>
         {
             ((CollectionView)sender).SelectedItem = null;
             // These event args still hold the tapped item after the clear.
-            if (e.CurrentSelection.First() is SpecieDto selectedSpecie)
+            if (e.CurrentSelection.First() is Species selectedSpecie)
             {
                 // The view model is read from BindingContext on first tap and kept.
                 _vm ??= BindingContext as SpeciesViewModel;
-                _vm?.Select(selectedSpecie);
+                _vm.SelectedSpecies = selectedSpecie;
+                _vm.SelectSpeciesCommand.Execute(null);
             }
         }
     }

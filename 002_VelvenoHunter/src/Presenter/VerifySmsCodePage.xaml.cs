@@ -5,7 +5,7 @@ namespace Velveno.Hunter.Presenter
 	/// <summary>
 	/// Modèle de page pour vérifier un nouveau code SMS.
 	/// </summary>
-	public partial class VerifySmsCodePage : Core.Mobile.Maui.Presenter.HunterPageBase<VerifySmsCodeViewModel>
+	public partial class VerifySmsCodePage : DordeVan.Mobile.Maui.Presenter.HunterPageBase<VerifySmsCodeViewModel>
 	{
 		/// <summary>
 		/// Constructeur.

@@ -48,7 +48,7 @@ public class SpeciesRepository : RepositoryBase
     /// different from the given one, are returned. One row per species and grouping pair, so a
     /// species can appear more than once.
     /// </summary>
-    public Task<List<SpeciesQuotasData>> GetSpeciesQuotasAsync(CollectivePin excludedCollectivePin)
+    public Task<List<SpeciesQuotasData>> GetSpeciesQuotasAsync(CollectivePin? excludedCollectivePin)
         => sqLiteconnection.QueryAsync<SpeciesQuotasData>(@"SELECT 
                         Species.Id as SpeciesId,
                         Species.Name as Name,

@@ -8,8 +8,14 @@ namespace Velveno.Hunter.Services;
 /// </summary>
 public interface ILogService
 {
+    /// <summary>
+    /// Must run before errors or events are tracked.
+    /// </summary>
     void Start(string crashReportKey);
 
+    /// <summary>
+    /// Tags later reports with the login.
+    /// </summary>
     void SetUserId(string login);
 
     void TrackError(Exception exception, IDictionary<string, string> properties = null);

@@ -187,7 +187,7 @@ public partial class CreateAccountViewModel : HunterPageViewModelBase
 
         // This code is checked before createdUser, so it takes priority even if a user object
         // comes back.
-        if (code == Identity.Api.Client.CreateUserResultCode.NewlyCreatedUserIsStillDeleted)
+        if (code == Identity.Api.Client.CreateUserResultCode.AlreadyDeletedInCurrentHuntingSeason)
         {
             IsLoading = false;
             await popupService.ErrorPopup(Strings.create_account_error_account_already_deleted_in_current_hunting_season);

@@ -8,7 +8,6 @@ using Velveno.Hunter.Domain;
 using Velveno.Hunter.Helpers;
 using Velveno.Hunter.Infrastructure;
 using Velveno.Hunter.Models;
-using Velveno.Hunter.Models.Business;
 using Velveno.Hunter.Presenter;
 using Velveno.Hunter.Presenter.Base;
 using Velveno.Hunter.Presenter.Controls;
@@ -24,7 +23,6 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
-using DordeVan.Mobile.Maui.Extensions;
 
 namespace Velveno.Hunter.Viewmodels;
 
@@ -143,7 +141,7 @@ public partial class DeclarationViewModel : HunterBackViewModelBase
 
         Departments = departements.Select(d => new DepartmentData() { Code = d.Code, FullName = d.Code + " - " + d.Name }).ToObservable();
 
-        var myQuotas = await quotaService.GetSpeciesQuotaForCurrentSeason(CollectivePin.COLLECTIVE_B);
+        var myQuotas = await quotaService.GetSpeciesQuotaForCurrentSeason(CollectivePin.Blocked);
         var currentSpeciesQuota = myQuotas.Where(sq => sq.CanHunting && sq.SpeciesId == SelectedSpecies.Id);
         // Quotas without a department are grouped under the key "NULL" so they can act as a
         // fallback for any department. A department is marked as having a territory when at least
@@ -265,7 +263,7 @@ public partial class DeclarationViewModel : HunterBackViewModelBase
 
         // Géolocalisation
         coordinates = null;
-        geolocationResult = GeolocationResult.MODULE_NOT_ACTIVATED;
+        geolocationResult = GeolocationResult.NotNeeded;
         if (IsDeclarationGeolocalized)
         {
             var locationOk = await GetLocationAsync();
@@ -500,20 +498,20 @@ public partial class DeclarationViewModel : HunterBackViewModelBase
             if (location != null)
             {
                 coordinates = new Coordinates { Latitude = location.Latitude, Longitude = location.Longitude };
-                geolocationResult = GeolocationResult.SUCCESS;
+                geolocationResult = GeolocationResult.Valid;
             }
             else if (stopwatch.Elapsed.TotalSeconds < 2)
             {
-                geolocationResult = GeolocationResult.BLOCKED; // blockage gps probable
+                geolocationResult = GeolocationResult.NotFound; // blockage gps probable
             }
             else if (stopwatch.Elapsed.TotalSeconds >= 2)
             {
-                geolocationResult = GeolocationResult.TIMEOUT;
+                geolocationResult = GeolocationResult.TooSlow;
             }
         }
         catch (FeatureNotSupportedException)
         {
-            geolocationResult = GeolocationResult.NOT_AVAILABLE;
+            geolocationResult = GeolocationResult.NotSupported;
         }
         catch (PermissionException)
         {
@@ -525,7 +523,7 @@ public partial class DeclarationViewModel : HunterBackViewModelBase
         }
         catch (Exception)
         {
-            geolocationResult = GeolocationResult.BLOCKED; // blockage gps probable
+            geolocationResult = GeolocationResult.NotFound; // blockage gps probable
         }
 
         switch (failedLocationResult)

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.Windows.Input;
-using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DordeVan.Mobile.Maui.Infrastructure;
@@ -256,7 +255,7 @@ public partial class HistoryDetailsViewModel : HunterPageViewModelBase
     {
         // The code embeds the login, date, catch number, species, mode and department for the
         // catch on screen; it is regenerated on every item change.
-        QrCode = qrCodeService.Write(new Core.Mobile.Maui.Models.QrCodeDeclaration(
+        QrCode = qrCodeService.Write(new DordeVan.Mobile.Maui.Models.QrCodeDeclaration(
             await SecureStorageHelper.GetSecuredString("login"),
             CurrentDeclaration.DeclarationDate,
             CurrentDetailsItem.Counter,
@@ -288,8 +287,7 @@ public partial class HistoryDetailsViewModel : HunterPageViewModelBase
             return navigationService.NavigateToAsync<SamplingInstructionPage, HistoryDeclarationViewModel>(CurrentDeclaration, true);
         }
 
-        // Returns a null task when sampling is complete.
-        return null;
+        return Task.CompletedTask;
     }
 
     private Task SeeIaResults()

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Input;
 using DordeVan.Mobile.Maui.Helpers;
 using DordeVan.Mobile.Maui.Presenter;
 using DordeVan.Mobile.Maui.Services;
-using Velveno.Hunter.Api.Client.ApiClient;
 using Velveno.Hunter.Domain;
 using Velveno.Hunter.Helpers;
 using Velveno.Hunter.Infrastructure;

@@ -1,13 +1,9 @@
 using CommunityToolkit.Mvvm.Input;
-using DordeVan.Mobile.Maui.IoC;
 using DordeVan.Mobile.Maui.Presenter;
 using DordeVan.Mobile.Maui.Services;
-using DordeVan.Mobile.Maui.Services.Storage;
 using Velveno.Hunter.Domain;
 using Velveno.Hunter.Presenter;
-using Velveno.Hunter.Presenter.ModelView;
 using Velveno.Hunter.Presenter.PageParameters;
-using Velveno.Hunter.Presenter.StorageModel;
 using Velveno.Hunter.Services;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;

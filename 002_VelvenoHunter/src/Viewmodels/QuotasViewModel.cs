@@ -122,7 +122,7 @@ public partial class QuotasViewModel : HunterBackViewModelBase
     {
         // If the service returns null, both lists stay as the empty collections created in the
         // constructor.
-        List<SpeciesQuotasData> speciesQuotas = await quotaService.GetSpeciesQuotaForCurrentSeason(CollectivePin.Null);
+        List<SpeciesQuotasData> speciesQuotas = await quotaService.GetSpeciesQuotaForCurrentSeason(CollectivePin.None);
         if (speciesQuotas != null)
         {
             // A quota with a null or empty DepartmentCode counts as national. Every other quota

@@ -75,21 +75,21 @@ namespace Velveno.Hunter.Viewmodels
             {
                 var result = await authenticateClient.SendNewSmsCode(Login, BirthDayDate);
                 // A null result is treated the same as an Error result.
-                if (result == null || result.Result == AuthenticationResultType.Error)
+                if (result == null || result.Result == AuthenticationResultType.InvalidGrant)
                 {
                     IsLoading = false;
                     await popupService.ErrorPopup(Strings.sendsms_error_popup_error_happened);
                     return;
                 }
 
-                if (result.Result == AuthenticationResultType.Unknown)
+                if (result.Result == AuthenticationResultType.UnknownUser)
                 {
                     IsLoading = false;
                     await popupService.ErrorPopup(Strings.sendsms_error_popup_unknown_user);
                     return;
                 }
 
-                if (result.Result == AuthenticationResultType.LicenceIsNotValid)
+                if (result.Result == AuthenticationResultType.ExpiredLicense)
                 {
                     IsLoading = false;
                     await popupService.ErrorPopup(Strings.sendsms_error_popup_expired_license);

@@ -262,7 +262,7 @@ public partial class SpeciesViewModel : HunterBackViewModelBase
                 await this.navigationService.NavigateToAsync<HuntingModesPage, HuntingModePageParameters>(huntingModeParam, true);
                 break;
 
-            case HuntingModeCount.Single:
+            case HuntingModeCount.Unique:
                 var declarationPageParameters = new DeclarationPageParameters
                 {
                     SelectedSpecies = spe,

@@ -6,12 +6,12 @@ namespace Velveno.Hunter.Presenter.Base;
 /// Wraps another loading handler and also gates a command. Command must be assigned before
 /// StartLoading or StopLoading is called.
 /// </summary>
-public class CanExecuteLoader : Infrastructure.ILoadingHandler
+public class CanExecuteLoader : DordeVan.Mobile.Maui.Infrastructure.ILoadingHandler
 {
-    readonly Infrastructure.ILoadingHandler loadingHandler;
+    readonly DordeVan.Mobile.Maui.Infrastructure.ILoadingHandler loadingHandler;
     bool canExecute = true;
 
-    public CanExecuteLoader(Infrastructure.ILoadingHandler loadingHandler)
+    public CanExecuteLoader(DordeVan.Mobile.Maui.Infrastructure.ILoadingHandler loadingHandler)
     {
         this.loadingHandler = loadingHandler;
     }

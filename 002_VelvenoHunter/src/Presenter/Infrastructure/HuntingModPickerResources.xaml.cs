@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace Velveno.Hunter.Presenter.Infrastructure;
 
-[XamlFilePath("Infrastructure/HuntingModPickerResources.xaml")]
 public partial class HuntingModPickerResources : ResourceDictionary
 {
 	/// <summary>

@@ -19,9 +19,9 @@ public class StringsExtension : IMarkupExtension
 
     // Both lookups use the same culture, so upper-casing follows that culture's casing rules.
     if (ToUpper)
-      return Resources.Local.Strings.ResourceManager.GetString(Text, Resources.Local.Strings.Culture).ToUpper(Resources.Local.Strings.Culture);
+      return Velveno.Hunter.Presenter.Strings.ResourceManager.GetString(Text, Velveno.Hunter.Presenter.Strings.Culture).ToUpper(Velveno.Hunter.Presenter.Strings.Culture);
     else
-      return Resources.Local.Strings.ResourceManager.GetString(Text, Resources.Local.Strings.Culture);
+      return Velveno.Hunter.Presenter.Strings.ResourceManager.GetString(Text, Velveno.Hunter.Presenter.Strings.Culture);
 
   }
 }

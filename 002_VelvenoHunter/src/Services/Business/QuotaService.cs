@@ -38,7 +38,7 @@ public class QuotaService
 
             foreach (var quotaSpecies in speciesQuotas)
             {
-                if (quotaSpecies.NextQuotaDate is not null && (quotaSpecies.NextQuotaDate > currentSeasonEnd || quotaSpecies.NextQuotaDate > DateTime.Now)) //next quota suppose current quota
+                if (quotaSpecies.NextQuotaDate > currentSeasonEnd || quotaSpecies.NextQuotaDate > DateTime.Now) //next quota suppose current quota
                 {
                     var quotasForSeason = await quotaRepository.GetSpeciesQuotaForSeason(currentSeasonStart, currentSeasonEnd, quotaSpecies);
                     if (!quotasForSeason.Any())

@@ -1,0 +1,184 @@
+// Part of the phone host (stands in for the phone): starts an app the way MAUI does on a phone
+// (CreateMauiApp, the application, its window and the window's lifecycle), on the host's UI
+// thread and with the Essentials stand-ins. Tests start the app in-process through this class.
+using CommunityToolkit.Maui.Views;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Hosting;
+
+namespace PhoneHost;
+
+public sealed class Phone : IDisposable
+{
+    readonly List<string> errors = new();
+
+    Phone(UiThread ui, Essentials essentials)
+    {
+        Ui = ui;
+        Essentials = essentials;
+    }
+
+    /// <summary>The phone started last (one app per process, as MAUI's statics allow).</summary>
+    public static Phone Current { get; private set; }
+
+    public UiThread Ui { get; }
+
+    public Essentials Essentials { get; }
+
+    public MauiApp MauiApp { get; private set; }
+
+    public Application Application { get; private set; }
+
+    public Window Window { get; private set; }
+
+    /// <summary>Quiet time after a command before the screen is read.</summary>
+    public TimeSpan Settle { get; set; } = TimeSpan.FromMilliseconds(300);
+
+    /// <summary>Longest wait for the app to settle after a command.</summary>
+    public TimeSpan MaxSettle { get; set; } = TimeSpan.FromSeconds(20);
+
+    /// <summary>The element the last <c>type</c> focused (the next touch elsewhere unfocuses it).</summary>
+    internal VisualElement Focused { get; set; }
+
+    public bool IsSleeping { get; private set; }
+
+    /// <summary>Exceptions that reached the UI thread (async void, timers, posted work), as text.</summary>
+    public IReadOnlyList<string> Errors
+    {
+        get { lock (errors) return errors.ToList(); }
+    }
+
+    /// <summary>Raised for each exception that reached the UI thread.</summary>
+    public event Action<Exception> Error;
+
+    /// <summary>
+    /// Installs the stand-ins in <paramref name="dataDir"/>, starts the UI thread, calls
+    /// <paramref name="createMauiApp"/> on it (MauiProgram.CreateMauiApp), creates the
+    /// application and its window, and waits for the first screen to settle.
+    /// An exception of the app's startup is thrown (with the app's stack).
+    /// </summary>
+    public static Phone Start(Func<MauiApp> createMauiApp, string dataDir, PhoneOptions options = null)
+    {
+        Patches.Apply();
+        Dialogs.Clear();
+        var essentials = Essentials.Install(dataDir, options);
+        HttpActivity.Start();
+        var ui = new UiThread();
+        var phone = new Phone(ui, essentials);
+        Current = phone;
+        ui.UnhandledException += phone.OnError;
+        DispatcherProvider.SetCurrent(ui.Dispatcher);
+        Essentials.SetMainThread(() => ui.IsCurrent, ui.Post);
+        essentials.Connectivity.Raise = ui.Post;
+
+        ui.Invoke(() =>
+        {
+            phone.MauiApp = createMauiApp();
+            var app = phone.MauiApp.Services.GetService(typeof(IApplication)) as IApplication
+                ?? throw new InvalidOperationException("The MauiApp has no IApplication (UseMauiApp<App>() missing?).");
+            phone.Application = app as Application;
+            var state = new ActivationState(new MauiContext(phone.MauiApp.Services));
+            var window = app.CreateWindow(state);
+            phone.Window = window as Window;
+            // What Android does when the activity starts: OnPostCreate, then OnResume.
+            window.Created();
+            window.Activated();
+        });
+        phone.WaitIdle();
+        return phone;
+    }
+
+    void OnError(Exception e)
+    {
+        lock (errors)
+            errors.Add(e.ToString());
+        Error?.Invoke(e);
+    }
+
+    internal void ReportError(Exception e) => OnError(e);
+
+    /// <summary>Waits until the UI thread is quiet (see <see cref="Settle"/>).</summary>
+    public bool WaitIdle() => Ui.Drain(Settle, MaxSettle);
+
+    /// <summary>The page on the screen: the top modal page, else the shell's or navigation page's current page.</summary>
+    public Page CurrentPage => Ui.Invoke(() => CurrentPageOf(Window));
+
+    internal static Page CurrentPageOf(Window window)
+    {
+        if (window == null)
+            return null;
+        var modal = window.Navigation.ModalStack.LastOrDefault();
+        var page = modal ?? window.Page;
+        return Visible(page);
+    }
+
+    internal static Page Visible(Page page)
+    {
+        while (true)
+        {
+            switch (page)
+            {
+                case Shell shell when shell.CurrentPage != null:
+                    return shell.CurrentPage;
+                case NavigationPage nav when nav.CurrentPage != null && nav.CurrentPage != page:
+                    page = nav.CurrentPage;
+                    continue;
+                case FlyoutPage flyout when flyout.Detail != null:
+                    if (flyout.IsPresented && flyout.Flyout != null)
+                        return flyout.Flyout;
+                    page = flyout.Detail;
+                    continue;
+                case TabbedPage tabs when tabs.CurrentPage != null:
+                    page = tabs.CurrentPage;
+                    continue;
+                default:
+                    return page;
+            }
+        }
+    }
+
+    /// <summary>The popups shown (CommunityToolkit stand-in), the last one on top.</summary>
+    public IReadOnlyList<Popup> Popups => PopupExtensions.ShownPopups.ToList();
+
+    /// <summary>What the OS does when the user leaves the app: the window is deactivated, then stopped (App.OnSleep).</summary>
+    public void Sleep()
+    {
+        if (IsSleeping)
+            return;
+        Ui.Invoke(() =>
+        {
+            IWindow w = Window;
+            w.Deactivated();
+            w.Stopped();
+        });
+        IsSleeping = true;
+    }
+
+    /// <summary>What the OS does when the user comes back: the window is resumed (App.OnResume), then activated.</summary>
+    public void Resume()
+    {
+        if (!IsSleeping)
+            return;
+        Ui.Invoke(() =>
+        {
+            IWindow w = Window;
+            w.Resumed();
+            w.Activated();
+        });
+        IsSleeping = false;
+    }
+
+    /// <summary>The screen as text (see <see cref="Screen"/>).</summary>
+    public string ScreenText() => Ui.Invoke(() => new Screen(this).Render());
+
+    /// <summary>Runs one command line (see <see cref="Commands"/>), waits for the app to settle and returns what the command said.</summary>
+    public string Run(string commandLine) => new Commands(this).Execute(commandLine);
+
+    public void Dispose()
+    {
+        Ui.Dispose();
+        if (Current == this)
+            Current = null;
+    }
+}
