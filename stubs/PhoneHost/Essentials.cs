@@ -29,6 +29,9 @@ public sealed class PhoneOptions
     /// <summary>Folders holding the app package files (appsettings.json); searched before the defaults.</summary>
     public List<string> PackageDirs { get; } = new();
 
+    /// <summary>The phone's language and region (CurrentCulture / CurrentUICulture).</summary>
+    public string Culture { get; set; } = "fr-FR";
+
     /// <summary>Points LocalApplicationData (XDG_DATA_HOME) into the data folder.</summary>
     public bool RedirectLocalApplicationData { get; set; } = true;
 }

@@ -112,6 +112,34 @@ public static class Patches
             new[] { typeof(string), typeof(string), typeof(string), typeof(FlowDirection), typeof(string[]) }), nameof(ActionSheet));
         Patch(harmony, page.GetMethod(nameof(Page.DisplayPromptAsync),
             new[] { typeof(string), typeof(string), typeof(string), typeof(string), typeof(string), typeof(int), typeof(Keyboard), typeof(string) }), nameof(Prompt));
+
+        // Offline: HTTP requests fail as they do on a phone without network.
+        var sockets = typeof(System.Net.Http.SocketsHttpHandler);
+        Patch(harmony, sockets.GetMethod("SendAsync", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public,
+            new[] { typeof(System.Net.Http.HttpRequestMessage), typeof(CancellationToken) }), nameof(OfflineAsync));
+        Patch(harmony, sockets.GetMethod("Send", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public,
+            new[] { typeof(System.Net.Http.HttpRequestMessage), typeof(CancellationToken) }), nameof(OfflineSync));
+    }
+
+    static bool Offline => Essentials.Current?.Connectivity.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.None;
+
+    static Exception NoNetwork(System.Net.Http.HttpRequestMessage request) => new System.Net.Http.HttpRequestException(
+        $"Network is unreachable (the phone is offline) ({request.RequestUri?.Authority})",
+        new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.NetworkUnreachable));
+
+    static bool OfflineAsync(System.Net.Http.HttpRequestMessage request, ref Task<System.Net.Http.HttpResponseMessage> __result)
+    {
+        if (!Offline)
+            return true;
+        __result = Task.FromException<System.Net.Http.HttpResponseMessage>(NoNetwork(request));
+        return false;
+    }
+
+    static bool OfflineSync(System.Net.Http.HttpRequestMessage request)
+    {
+        if (Offline)
+            throw NoNetwork(request);
+        return true;
     }
 
     static void Patch(Harmony harmony, MethodInfo original, string prefix)

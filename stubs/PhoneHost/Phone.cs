@@ -63,6 +63,9 @@ public sealed class Phone : IDisposable
         Patches.Apply();
         Dialogs.Clear();
         var essentials = Essentials.Install(dataDir, options);
+        var culture = new System.Globalization.CultureInfo(essentials.Options.Culture);
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+        System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
         HttpActivity.Start();
         var ui = new UiThread();
         var phone = new Phone(ui, essentials);
@@ -174,6 +177,37 @@ public sealed class Phone : IDisposable
 
     /// <summary>Runs one command line (see <see cref="Commands"/>), waits for the app to settle and returns what the command said.</summary>
     public string Run(string commandLine) => new Commands(this).Execute(commandLine);
+
+    /// <summary>The messenger message that a notification tap sends (MainActivity.ProcessIntentWithId).</summary>
+    public static string PushMessageType { get; set; } = "Velveno.Hunter.Models.PushNotification";
+
+    /// <summary>
+    /// The tap on a push notification: what MainActivity.ProcessIntentWithId does (the
+    /// "declarationId" preference, then the PushNotification message with idTake). A sleeping
+    /// app comes back first, as Android restarts the activity before the new intent.
+    /// </summary>
+    public void Notify(string declarationId, string idTake)
+    {
+        var type = AppDomain.CurrentDomain.GetAssemblies()
+            .Select(a => a.GetType(PushMessageType, false))
+            .FirstOrDefault(t => t != null)
+            ?? throw new InvalidOperationException($"The app has no message type {PushMessageType}.");
+        var send = typeof(CommunityToolkit.Mvvm.Messaging.IMessengerExtensions).GetMethods()
+            .First(m => m.Name == "Send" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1
+                        && m.GetParameters().Length == 2 && m.GetParameters()[1].ParameterType.IsGenericParameter)
+            .MakeGenericMethod(type);
+        var wasSleeping = IsSleeping;
+        Ui.Invoke(() =>
+        {
+            if (wasSleeping)
+                ((IWindow)Window).Resumed();
+            Microsoft.Maui.Storage.Preferences.Set("declarationId", declarationId);
+            send.Invoke(null, new[] { CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default, Activator.CreateInstance(type, idTake) });
+            if (wasSleeping)
+                ((IWindow)Window).Activated();
+        });
+        IsSleeping = false;
+    }
 
     public void Dispose()
     {

@@ -14,13 +14,13 @@ public abstract class ServerTestBase : IAsyncLifetime
 {
     protected static readonly DateTime BirthA = new(1980, 3, 15), BirthB = new(1985, 1, 1), BirthNew = new(1990, 7, 21), BirthExpired = new(1975, 11, 2);
     protected const string HunterA = "12345678901234", HunterB = "45678901234567", HunterNew = "34567890123456", HunterExpired = "23456789012345";
-    protected const string Password = "Chasse123";
+    protected const string Password = "481516";
 
     private const string Seed = """
         { "HuntingTitles": [
-          { "Login": "12345678901234", "BirthDay": "1980-03-15", "FirstName": "Jean", "LastName": "Dupont", "Phone": "+33612345678", "LicenceEndDate": "2099-06-30", "Password": "Chasse123" },
-          { "Login": "45678901234567", "BirthDay": "1985-01-01", "FirstName": "Paul", "LastName": "Petit", "Phone": "+33622334455", "LicenceEndDate": "2099-06-30", "Password": "Chasse123" },
-          { "Login": "23456789012345", "BirthDay": "1975-11-02", "FirstName": "Marie", "LastName": "Martin", "Phone": "+33698765432", "LicenceEndDate": "2020-06-30", "Password": "Chasse123" },
+          { "Login": "12345678901234", "BirthDay": "1980-03-15", "FirstName": "Jean", "LastName": "Dupont", "Phone": "+33612345678", "LicenceEndDate": "2099-06-30", "Password": "481516" },
+          { "Login": "45678901234567", "BirthDay": "1985-01-01", "FirstName": "Paul", "LastName": "Petit", "Phone": "+33622334455", "LicenceEndDate": "2099-06-30", "Password": "481516" },
+          { "Login": "23456789012345", "BirthDay": "1975-11-02", "FirstName": "Marie", "LastName": "Martin", "Phone": "+33698765432", "LicenceEndDate": "2020-06-30", "Password": "481516" },
           { "Login": "34567890123456", "BirthDay": "1990-07-21", "FirstName": "Luc", "LastName": "Bernard", "Phone": "+33611223344", "LicenceEndDate": "2099-06-30" } ],
           "Calques": [ { "SpeciesId": "00000002-0000-0000-0000-000000000001", "CalqueName": "Canard" } ] }
         """;
