@@ -5,6 +5,7 @@ using CommunityToolkit.Maui.Views;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Hosting;
 
 namespace PhoneHost;
@@ -78,18 +79,65 @@ public sealed class Phone : IDisposable
         ui.Invoke(() =>
         {
             phone.MauiApp = createMauiApp();
-            var app = phone.MauiApp.Services.GetService(typeof(IApplication)) as IApplication
+            var services = phone.MauiApp.Services;
+            // As MAUI does on Android: the application, then a window in its own service scope,
+            // each with a (platform-less) handler that carries its MauiContext.
+            var app = services.GetService(typeof(IApplication)) as IApplication
                 ?? throw new InvalidOperationException("The MauiApp has no IApplication (UseMauiApp<App>() missing?).");
             phone.Application = app as Application;
-            var state = new ActivationState(new MauiContext(phone.MauiApp.Services));
-            var window = app.CreateWindow(state);
+            app.Handler = new HostHandler(new MauiContext(services));
+            var scope = services.CreateScope();
+            var windowContext = new MauiContext(scope.ServiceProvider);
+            foreach (var init in scope.ServiceProvider.GetServices<IMauiInitializeScopedService>())
+                init.Initialize(scope.ServiceProvider);
+            var window = app.CreateWindow(new ActivationState(windowContext));
             phone.Window = window as Window;
+            window.Handler = new HostHandler(windowContext);
+            phone.WatchWindow();
             // What Android does when the activity starts: OnPostCreate, then OnResume.
             window.Created();
             window.Activated();
         });
         phone.WaitIdle();
         return phone;
+    }
+
+    Shell watchedShell;
+
+    void WatchWindow()
+    {
+        if (Window == null)
+            return;
+        Window.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(Window.Page))
+                WatchShell();
+        };
+        WatchShell();
+    }
+
+    // A shell's handler makes the page of the current ShellContent when it shows it; no handler
+    // runs here, so the host does it (on the UI thread, after the change, as the platform would).
+    void WatchShell()
+    {
+        if (Window.Page is not Shell shell || shell == watchedShell)
+            return;
+        watchedShell = shell;
+        shell.Navigated += (_, _) => Ui.Post(() => RealizeShell(shell));
+        shell.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(Shell.CurrentItem))
+                Ui.Post(() => RealizeShell(shell));
+        };
+        Ui.Post(() => RealizeShell(shell));
+    }
+
+    void RealizeShell(Shell shell)
+    {
+        if (Window.Page != shell)
+            return;
+        if (shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content && content.Page == null)
+            content.GetOrCreateContent();
     }
 
     void OnError(Exception e)
@@ -215,4 +263,29 @@ public sealed class Phone : IDisposable
         if (Current == this)
             Current = null;
     }
+}
+
+/// <summary>
+/// The handler MAUI would get from the platform, reduced to what matters without a screen: the
+/// MauiContext (services, dispatcher) that elements find through their parents. It draws nothing.
+/// </summary>
+sealed class HostHandler : IElementHandler
+{
+    public HostHandler(IMauiContext context) => MauiContext = context;
+
+    public object PlatformView => null;
+
+    public IElement VirtualView { get; private set; }
+
+    public IMauiContext MauiContext { get; private set; }
+
+    public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
+
+    public void SetVirtualView(IElement view) => VirtualView = view;
+
+    public void UpdateValue(string property) { }
+
+    public void Invoke(string command, object args = null) { }
+
+    public void DisconnectHandler() => VirtualView = null;
 }

@@ -660,7 +660,7 @@ public sealed class Screen
         {
             for (var g = 0; g < cells.Count; g++)
             {
-                var group = cells.GetGroup(g);
+                var group = ((ITemplatedItemsList<Cell>)cells).GetGroup(g);
                 var h = group.HeaderContent;
                 var text = h is TextCell tc ? tc.Text : TextOf(CellView(h));
                 if (text != null)

@@ -57,7 +57,7 @@ public class AppVersionDomain
 
     /// <summary>
     /// The continue button is left out for a mandatory update, and the popup cannot be dismissed,
-    /// so the user's only way forward is the store.
+    /// so the user's only way forward is the store. An optional update closes on a button.
     /// </summary>
     public CustomPopupViewModel GetCustomPopupViewModel(string? customMessage, bool isMandatory) => new()
     {
@@ -68,7 +68,7 @@ public class AppVersionDomain
         RightyButtonText = Strings.update_popup_button_update,
         RightyButtonCommand = UpdateCommand,
         CanBeDismiss = false,
-        DismissAfterClick = false
+        DismissAfterClick = !isMandatory
     };
     private async Task UpdateAsync()
     {

@@ -59,8 +59,8 @@ public partial class BackgroundSynchro : ObservableObject, DordeVan.Mobile.Maui.
     }
 
     /// <summary>
-    /// The flag stops a second start; it is cleared only when a sync finds no connection, so a
-    /// plain StopTimer leaves it set.
+    /// The flag stops a second start; StopTimer clears it, so the timer starts again once
+    /// connectivity is back.
     /// </summary>
     public void StartTimer()
     {
@@ -82,6 +82,7 @@ public partial class BackgroundSynchro : ObservableObject, DordeVan.Mobile.Maui.
 
     public void StopTimer()
     {
+        isTimerStillRunning = false;
         timer?.Stop();
     }
 

@@ -44,7 +44,7 @@ public partial class CheckPasswordViewModel : HunterPageViewModelBase
     }
     /// <summary>
     /// The birthday is read from secure storage. If reading it throws NullReferenceException, the
-    /// error is logged, the birthday field is shown, and DateTime.MinValue is used for the request.
+    /// error is logged and the birthday field is shown; the date picked there is then sent.
     /// </summary>
     private async Task ValidateAsync()
     {
@@ -63,6 +63,9 @@ public partial class CheckPasswordViewModel : HunterPageViewModelBase
             logService.TrackError( e, extraProperties);
             IsBirthDayVisible =  true;
         }      
+        // Once the date picker is shown, the birthday it asks for is the one sent.
+        if (IsBirthDayVisible)
+            birthday = BirthDayDate;
         // Only Ok disconnects and goes to login. Any other result keeps the user here with an
         // error popup.
         switch (await authenticationService.DeleteAccountAsync(Login, birthday, Password))

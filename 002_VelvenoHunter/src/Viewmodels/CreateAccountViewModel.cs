@@ -103,11 +103,28 @@ public partial class CreateAccountViewModel : HunterPageViewModelBase
         return Browser.OpenAsync(Strings.cgu_link);
     }
 
+    /// <summary>
+    /// The login page passes what was typed when the hunter turned out to be unknown, so the
+    /// form starts pre-filled; the birthday comes as "dd/MM/yyyy".
+    /// </summary>
+    public override void ApplyQueryAttributes(IDictionary<string, object> query)
+    {
+        if (query.TryGetValue(nameof(CreateAccountParameter), out var value) && value is CreateAccountParameter parameter)
+        {
+            Login = parameter.Login;
+            Password = parameter.Password;
+            if (DateTime.TryParseExact(parameter.Birthday, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var birthday))
+                BirthDayDate = birthday;
+        }
+    }
+
     public override async Task InitAsync()
     {
         IsLoading = true;
-        // The date picker starts at this fixed birth date rather than an empty value.
-        BirthDayDate = new DateTime(1985, 1, 1);
+        // The date picker starts at this fixed birth date rather than an empty value, unless the
+        // login page passed one.
+        if (BirthDayDate == default)
+            BirthDayDate = new DateTime(1985, 1, 1);
 
         PhoneCountries = await phoneDomain.GetPhoneCountries();
         // First throws if no country's Text contains "FR", so the list must always include one.

@@ -202,15 +202,15 @@ namespace Velveno.Hunter.Viewmodels
                     return;
             }
 
-            // The dates sent back are ValidatedDateFrom and ValidatedDateTo, not the DateFrom and
-            // DateTo that were just checked. Nothing here copies one pair into the other.
+            // The dates sent back are the DateFrom and DateTo that were just checked, or none when
+            // both are unset.
             var param = new HistoryFilterPageParameters
             {
                 SpeciesId = SpeciesId,
                 SelectedDepartement = SelectedDepartement,
                 SelectedDpm = SelectedDpm,
-                ValidatedDateFrom = ValidatedDateFrom,
-                ValidatedDateTo = ValidatedDateTo
+                ValidatedDateFrom = AreDateFieldsEmpty() ? null : DateFrom,
+                ValidatedDateTo = AreDateFieldsEmpty() ? null : DateTo
             };
 
             await navigationService.NavigateBack(param);

@@ -252,18 +252,18 @@ namespace Velveno.Hunter.Viewmodels
 
         async Task EnterIntoTheApp<TPage>() where TPage : Page
         {
-            // "firstLogin" stays true until a synchronization reports false, so the first full
-            // sync is repeated after a failure.
+            // "firstLogin" stays true until a synchronization succeeds, so the first full sync is
+            // repeated after a failure.
             bool firstlogin = Preferences.Get("firstLogin", true);
 
             backgroundSynchro?.StartService();
 
             // The synchronization runs without being awaited so navigation is not held up; the
-            // quota limit update and quota clearing happen only after a sync returns false.
+            // quota limit update and quota clearing happen only after a sync succeeds.
             Task.Run(async () =>
             {
                 var r = await backgroundSynchro.SynchroAsync(firstlogin);
-                if (r)
+                if (!r)
                     return;
 
                 Preferences.Set("firstLogin", false);

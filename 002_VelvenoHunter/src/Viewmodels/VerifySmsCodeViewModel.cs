@@ -98,7 +98,7 @@ public partial class VerifySmsCodeViewModel : HunterPageViewModelBase
                 Login = smsCodeParameter.Login,
                 Birthday = smsCodeParameter.Birthday,
                 Token = result.AccessToken
-            });
+            }, false);
         }
         else
         {
