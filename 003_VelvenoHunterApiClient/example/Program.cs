@@ -140,7 +140,8 @@ namespace Velveno.Hunter.Api.Client.Example
             {
                 foreach (var grouping in await groupingClient.Get(referenceId) ?? new List<GroupingDto>())
                 {
-                    Console.WriteLine($"{grouping.ReferenceId} {grouping.DepartmentCode ?? "national"} {grouping.Name}");
+                    // Without a department code the server lists the species of every department.
+                    Console.WriteLine($"Species of {grouping.ReferenceId} {grouping.Name} ({grouping.DepartmentCode ?? "national: all departments"}):");
                     Print(await speciesGroupingClient.GetAll(grouping.ReferenceId, grouping.DepartmentCode));
                 }
             }

@@ -11,6 +11,7 @@
 using System;
 using System.Globalization;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
@@ -25,7 +26,7 @@ namespace Velveno.Identity.Api.Client.Example
                 return Usage();
             }
 
-            var client = new AuthenticateClient(new HttpClient { BaseAddress = new Uri(args[0]) });
+            var client = new AuthenticateClient(new HttpClient(new PrintingHandler(new HttpClientHandler())) { BaseAddress = new Uri(args[0]) });
 
             switch (args[1])
             {
@@ -34,7 +35,6 @@ namespace Velveno.Identity.Api.Client.Example
                     return 0;
                 case "delete-controller" when args.Length == 3:
                     await client.DeleteController(args[2]);
-                    Console.WriteLine($"Controller {args[2]} deleted.");
                     return 0;
                 case "users" when args.Length == 2:
                     Print(await client.GetUsers());
@@ -73,6 +73,24 @@ namespace Velveno.Identity.Api.Client.Example
         {
             Console.Error.WriteLine("usage: BASE_URL controller LOGIN PASSWORD PHONE | delete-controller LOGIN | users | hunter LOGIN BIRTHDAY");
             return 1;
+        }
+    }
+
+    /// <summary>
+    /// Some calls return nothing (DeleteController), so each request prints its route and the
+    /// server's status.
+    /// </summary>
+    public class PrintingHandler : DelegatingHandler
+    {
+        public PrintingHandler(HttpMessageHandler innerHandler) : base(innerHandler)
+        {
+        }
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var response = await base.SendAsync(request, cancellationToken);
+            Console.WriteLine($"{request.Method} {request.RequestUri.PathAndQuery} -> {(int)response.StatusCode} {response.ReasonPhrase}");
+            return response;
         }
     }
 }
