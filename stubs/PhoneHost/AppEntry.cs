@@ -6,5 +6,5 @@ namespace PhoneHost;
 public static class AppEntry
 {
     /// <summary>What the phone calls first: the app's MauiProgram.CreateMauiApp().</summary>
-    public static MauiApp CreateMauiApp() => HostTry.MauiProgram.CreateMauiApp();
+    public static MauiApp CreateMauiApp() => Velveno.Hunter.MauiProgram.CreateMauiApp();
 }

@@ -56,6 +56,7 @@ public sealed class Commands
         var verb = (space < 0 ? line : line[..space]).ToLowerInvariant();
         var rest = space < 0 ? "" : line[(space + 1)..].Trim();
         string result;
+        var timers = Timer.ActiveCount;
         try
         {
             result = verb switch
@@ -86,8 +87,14 @@ public sealed class Commands
         {
             result = e.Message;
         }
+        catch (Exception e)
+        {
+            // What the touch ran threw (a phone would crash or log it): report it and go on.
+            phone.ReportError(e);
+            result = "the app threw " + Describe(e);
+        }
         if (verb != "quit" && verb != "exit" && verb != "help")
-            phone.WaitIdle();
+            phone.WaitIdle(timers);
         return result;
     }
 
@@ -129,12 +136,16 @@ public sealed class Commands
     {
         if (string.IsNullOrEmpty(text))
             return 0;
-        text = text.Trim();
+        text = Plain(text.Trim());
+        query = Plain(query.Trim());
         if (Compare.Compare(text, query, Loose) == 0) return 3;
         if (Compare.IsPrefix(text, query, Loose)) return 2;
         if (Compare.IndexOf(text, query, Loose) >= 0) return 1;
         return 0;
     }
+
+    // Typographic apostrophes and non-breaking spaces match their plain forms.
+    static string Plain(string s) => s.Replace('\u2019', '\'').Replace('\u00A0', ' ').Replace('\u202F', ' ');
 
     static ScreenItem Find(Screen screen, IEnumerable<ItemKind> kinds, string query, bool namesOnly = false)
     {
@@ -390,8 +401,9 @@ public sealed class Commands
     {
         return phone.Ui.Invoke(() =>
         {
-            var page = Phone.CurrentPageOf(phone.Window);
-            var carousel = Descendants(page).OfType<CarouselView>().FirstOrDefault(c => c.IsVisible)
+            // The top layer: the popup on top, else the page.
+            Element top = phone.Popups.LastOrDefault()?.Content ?? (Element)Phone.CurrentPageOf(phone.Window);
+            var carousel = Descendants(top).OfType<CarouselView>().FirstOrDefault(c => c.IsVisible)
                 ?? throw new CommandException("no carousel on the screen");
             var count = carousel.ItemsSource?.Cast<object>().Count() ?? 0;
             var next = carousel.Position + (direction.Trim().ToLowerInvariant() == "right" ? -1 : 1);
@@ -543,6 +555,15 @@ public sealed class Commands
             throw new CommandException("wait SECONDS");
         phone.Ui.Wait(TimeSpan.FromSeconds(seconds));
         return $"waited {seconds.ToString(CultureInfo.InvariantCulture)} s";
+    }
+
+    /// <summary>An exception as text: the innermost of reflection wrappers, its stack cut to the top.</summary>
+    public static string Describe(Exception e, int lines = 25)
+    {
+        while (e is TargetInvocationException { InnerException: not null } or AggregateException { InnerException: not null })
+            e = e.InnerException;
+        var all = e.ToString().Split('\n');
+        return string.Join('\n', all.Take(lines)) + (all.Length > lines ? "\n   ..." : "");
     }
 
     string QuitNow()

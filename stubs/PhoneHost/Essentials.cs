@@ -110,6 +110,11 @@ public sealed class Essentials
         options ??= new PhoneOptions();
         dataDir = Path.GetFullPath(dataDir);
         Directory.CreateDirectory(dataDir);
+        var previous = new Dictionary<string, string>
+        {
+            ["XDG_DATA_HOME"] = Environment.GetEnvironmentVariable("XDG_DATA_HOME"),
+            ["XDG_CONFIG_HOME"] = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"),
+        };
         if (options.RedirectLocalApplicationData)
         {
             // Environment.SpecialFolder.LocalApplicationData / ApplicationData on Linux.
@@ -120,6 +125,7 @@ public sealed class Essentials
         }
 
         var e = new Essentials(dataDir, options);
+        e.previousEnvironment = previous;
         Hook(typeof(Microsoft.Maui.Storage.Preferences), "SetDefault", e.Preferences);
         Hook(typeof(Microsoft.Maui.Storage.SecureStorage), "SetDefault", e.SecureStorage);
         Hook(typeof(Microsoft.Maui.Storage.FileSystem), "SetCurrent", e.FileSystem);
@@ -135,6 +141,17 @@ public sealed class Essentials
         Microsoft.Maui.Controls.DependencyService.RegisterSingleton<Microsoft.Maui.Controls.Internals.IFontNamedSizeService>(new PhoneFontNamedSizes());
         Current = e;
         return e;
+    }
+
+    Dictionary<string, string> previousEnvironment;
+
+    /// <summary>Gives LocalApplicationData back its place from before <see cref="Install"/>.</summary>
+    public void RestoreEnvironment()
+    {
+        if (previousEnvironment == null || !Options.RedirectLocalApplicationData)
+            return;
+        foreach (var kv in previousEnvironment)
+            Environment.SetEnvironmentVariable(kv.Key, kv.Value);
     }
 
     /// <summary>MainThread.SetCustomImplementation (internal): the phone's main thread.</summary>

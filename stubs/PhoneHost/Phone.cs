@@ -18,6 +18,7 @@ public sealed class Phone : IDisposable
     {
         Ui = ui;
         Essentials = essentials;
+        commands = new Commands(this);
     }
 
     /// <summary>The phone started last (one app per process, as MAUI's statics allow).</summary>
@@ -63,6 +64,9 @@ public sealed class Phone : IDisposable
     {
         Patches.Apply();
         Dialogs.Clear();
+        // Popups a previous phone of this process left open.
+        foreach (var popup in PopupExtensions.ShownPopups.ToList())
+            popup.Close();
         var essentials = Essentials.Install(dataDir, options);
         var culture = new System.Globalization.CultureInfo(essentials.Options.Culture);
         System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
@@ -75,6 +79,7 @@ public sealed class Phone : IDisposable
         DispatcherProvider.SetCurrent(ui.Dispatcher);
         Essentials.SetMainThread(() => ui.IsCurrent, ui.Post);
         essentials.Connectivity.Raise = ui.Post;
+        var timers = Timer.ActiveCount;
 
         ui.Invoke(() =>
         {
@@ -98,7 +103,7 @@ public sealed class Phone : IDisposable
             window.Created();
             window.Activated();
         });
-        phone.WaitIdle();
+        phone.WaitIdle(timers);
         return phone;
     }
 
@@ -149,8 +154,14 @@ public sealed class Phone : IDisposable
 
     internal void ReportError(Exception e) => OnError(e);
 
-    /// <summary>Waits until the UI thread is quiet (see <see cref="Settle"/>).</summary>
-    public bool WaitIdle() => Ui.Drain(Settle, MaxSettle);
+    /// <summary>
+    /// Waits until the UI thread is quiet (see <see cref="Settle"/>); given the Timer.ActiveCount
+    /// from before a command, also for the short delays (Task.Delay) that the command started.
+    /// </summary>
+    public bool WaitIdle(long? timerBaseline = null) => Ui.Drain(Settle, MaxSettle, timerBaseline, TimerGrace);
+
+    /// <summary>Longest wait for timers (Task.Delay) a command started.</summary>
+    public TimeSpan TimerGrace { get; set; } = TimeSpan.FromSeconds(3);
 
     /// <summary>The page on the screen: the top modal page, else the shell's or navigation page's current page.</summary>
     public Page CurrentPage => Ui.Invoke(() => CurrentPageOf(Window));
@@ -224,7 +235,9 @@ public sealed class Phone : IDisposable
     public string ScreenText() => Ui.Invoke(() => new Screen(this).Render());
 
     /// <summary>Runs one command line (see <see cref="Commands"/>), waits for the app to settle and returns what the command said.</summary>
-    public string Run(string commandLine) => new Commands(this).Execute(commandLine);
+    public string Run(string commandLine) => commands.Execute(commandLine);
+
+    readonly Commands commands;
 
     /// <summary>The messenger message that a notification tap sends (MainActivity.ProcessIntentWithId).</summary>
     public static string PushMessageType { get; set; } = "Velveno.Hunter.Models.PushNotification";
@@ -257,9 +270,11 @@ public sealed class Phone : IDisposable
         IsSleeping = false;
     }
 
+    /// <summary>Stops the UI thread and gives back LocalApplicationData (the data folder stays).</summary>
     public void Dispose()
     {
         Ui.Dispose();
+        Essentials.RestoreEnvironment();
         if (Current == this)
             Current = null;
     }

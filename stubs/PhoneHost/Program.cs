@@ -67,11 +67,11 @@ try
 catch (Exception e)
 {
     Console.WriteLine("The app failed to start:");
-    Console.WriteLine(Describe(e));
+    Console.WriteLine(Commands.Describe(e));
     return 1;
 }
 phone.Settle = TimeSpan.FromMilliseconds(settle);
-phone.Error += e => AddNews("  [app exception] " + Describe(e));
+phone.Error += e => AddNews("  [app exception] " + Commands.Describe(e));
 foreach (var e in phone.Errors)
     AddNews("  [app exception] " + e);
 var commands = new Commands(phone);
@@ -100,10 +100,3 @@ while (!commands.Quit)
 phone.Dispose();
 return 0;
 
-static string Describe(Exception e)
-{
-    while (e is System.Reflection.TargetInvocationException { InnerException: not null } or AggregateException { InnerException: not null })
-        e = e.InnerException;
-    var lines = e.ToString().Split('\n');
-    return string.Join('\n', lines.Take(25)) + (lines.Length > 25 ? "\n   ..." : "");
-}

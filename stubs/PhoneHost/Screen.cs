@@ -69,6 +69,8 @@ public sealed class Screen
         layer = 0;
         var window = phone.Window;
         var root = window?.Page;
+        if (phone.IsSleeping)
+            sb.AppendLine("(the app is in the background: this is its last screen; resume brings it back)");
         if (root == null)
         {
             sb.AppendLine("(no page: the app gave its window no page)");
@@ -259,7 +261,7 @@ public sealed class Screen
             case ProgressBar pb:
                 Line(depth, $"(progress {pb.Progress:P0})");
                 return;
-            case BoxView:
+            case BoxView or Microsoft.Maui.Controls.Shapes.Shape:
                 return;
             case CarouselView cv:
                 RenderCarousel(cv, depth);
@@ -301,7 +303,7 @@ public sealed class Screen
                 AddNamed(new ScreenItem { Kind = ItemKind.Tap, Text = text, Element = e, Enabled = IsEnabled(e) }, depth, $"(tap) {text}");
                 return;
             }
-            AddNamed(new ScreenItem { Kind = ItemKind.Tap, Text = text, Element = e, Enabled = IsEnabled(e) }, depth, "(tap area)");
+            AddNamed(new ScreenItem { Kind = ItemKind.Tap, Text = text, Element = e, Enabled = IsEnabled(e) }, depth, $"(tap area) {text}");
             foreach (var c in children)
                 Walk(c, depth + 1);
             return;
@@ -338,7 +340,9 @@ public sealed class Screen
             lastLabel = text;
     }
 
-    static bool IsIcon(Label label) => label.FontFamily != null && IconFonts.Contains(label.FontFamily);
+    // An icon font maps letters to pictures: a short text in such a font is an icon.
+    static bool IsIcon(Label label) => label.FontFamily != null && IconFonts.Contains(label.FontFamily)
+        && (label.FormattedText == null ? label.Text : string.Concat(label.FormattedText.Spans.Select(sp => sp.Text)))?.Trim().Length <= 2;
 
     static string LabelText(Label label)
     {
@@ -417,7 +421,7 @@ public sealed class Screen
     {
         foreach (var c in Children(e))
         {
-            if (!Visible(c))
+            if (!Visible(c) || c is VisualElement { InputTransparent: true })
                 continue;
             if (c is Button or ImageButton or InputView or Picker or DatePicker or TimePicker or CheckBox or Switch or RadioButton
                 or ItemsView or ListView || Tappable(c) || c is Label l && l.FormattedText?.Spans.Any(s => s.GestureRecognizers.Count > 0) == true)
@@ -428,17 +432,20 @@ public sealed class Screen
         return false;
     }
 
-    /// <summary>The texts of a subtree (labels, buttons, entries), joined by " · ".</summary>
+    /// <summary>The texts of a subtree (labels, buttons, entries), joined by " · "; icons when it has no text.</summary>
     internal static string TextOf(Element e)
     {
         if (e == null)
             return null;
         var parts = new List<string>();
-        Collect(e, parts);
+        var icons = new List<string>();
+        Collect(e, parts, icons);
+        if (parts.Count == 0)
+            parts = icons;
         return parts.Count == 0 ? null : string.Join(" · ", parts);
     }
 
-    static void Collect(Element e, List<string> parts)
+    static void Collect(Element e, List<string> parts, List<string> icons)
     {
         if (!Visible(e))
             return;
@@ -446,7 +453,8 @@ public sealed class Screen
         {
             case Label l:
                 var t = LabelText(l);
-                if (t != null && !IsIcon(l)) parts.Add(t);
+                if (t != null)
+                    (IsIcon(l) ? icons : parts).Add(t);
                 return;
             case Button b:
                 if (!string.IsNullOrEmpty(b.Text)) parts.Add(b.Text);
@@ -454,12 +462,21 @@ public sealed class Screen
             case InputView i:
                 if (!string.IsNullOrEmpty(i.Text)) parts.Add(i.Text);
                 return;
-            case RadioButton r when r.Content is string s:
-                parts.Add(s);
+            case RadioButton r:
+                if (r.Content is string s && s.Length > 0)
+                    parts.Add(s);
+                else
+                    icons.Add(r.IsChecked ? "(•)" : "( )");
+                return;
+            case CheckBox c:
+                icons.Add(c.IsChecked ? "[x]" : "[ ]");
+                return;
+            case Image img when ImageName(img.Source, "") is string name:
+                icons.Add($"(image {name})");
                 return;
         }
         foreach (var c in Children(e))
-            Collect(c, parts);
+            Collect(c, parts, icons);
     }
 
     /// <summary>The text of the label next to a check box or switch (next sibling first).</summary>
@@ -735,6 +752,12 @@ public sealed class Screen
 
     void Add(ScreenItem item, int depth, string line)
     {
+        // Touches go through an input-transparent view: it is drawn, not numbered.
+        if (item.Element is VisualElement { InputTransparent: true } && item.Kind != ItemKind.ListItem)
+        {
+            Line(depth, line);
+            return;
+        }
         var numbered = new ScreenItem
         {
             Number = items.Count + 1,
@@ -753,5 +776,9 @@ public sealed class Screen
         Line(depth, $"[{numbered.Number}] {line}{(item.Enabled ? "" : " (disabled)")}");
     }
 
-    void Line(int depth, string text) => sb.Append(' ', depth * 2).AppendLine(text);
+    void Line(int depth, string text)
+    {
+        var indent = new string(' ', depth * 2);
+        sb.Append(indent).AppendLine(text?.Replace("\r", "").Replace("\n", "\n" + indent + "  "));
+    }
 }

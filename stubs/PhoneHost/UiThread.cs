@@ -78,13 +78,17 @@ public sealed class UiThread : IDisposable
 
     /// <summary>
     /// Waits until the UI thread has had nothing to do, and no HTTP request was in flight, for
-    /// <paramref name="settle"/> (at most <paramref name="max"/>). Call it from another thread.
+    /// <paramref name="settle"/> (at most <paramref name="max"/>). With <paramref name="timerBaseline"/>
+    /// (Timer.ActiveCount before the command), it also waits, up to <paramref name="timerGrace"/>,
+    /// for timers the command started (Task.Delay) to run out. Call it from another thread.
     /// </summary>
-    public bool Drain(TimeSpan settle, TimeSpan max)
+    public bool Drain(TimeSpan settle, TimeSpan max, long? timerBaseline = null, TimeSpan? timerGrace = null)
     {
         if (IsCurrent)
             throw new InvalidOperationException("Drain waits for the UI thread: call it from another thread.");
-        var deadline = clock.Elapsed + max;
+        var start = clock.Elapsed;
+        var deadline = start + max;
+        var grace = start + (timerGrace ?? TimeSpan.FromSeconds(3));
         while (clock.Elapsed < deadline)
         {
             bool idle;
@@ -92,6 +96,8 @@ public sealed class UiThread : IDisposable
                 idle = queue.Count == 0 && !busy && !DueTimerWithin(TimeSpan.Zero)
                        && clock.ElapsedTicks - lastActivity >= settle.TotalSeconds * Stopwatch.Frequency
                        && HttpActivity.InFlight <= 0;
+            if (idle && timerBaseline is long baseline && Timer.ActiveCount > baseline && clock.Elapsed < grace)
+                idle = false;
             if (idle)
                 return true;
             Thread.Sleep(15);
@@ -187,7 +193,10 @@ public sealed class UiThread : IDisposable
                 lock (gate)
                 {
                     busy = false;
-                    lastActivity = clock.ElapsedTicks;
+                    // A timer's tick is not work to wait for (a fast timer would never let the
+                    // app settle); what the tick starts (posted work, HTTP) is.
+                    if (work != null)
+                        lastActivity = clock.ElapsedTicks;
                 }
             }
         }
