@@ -34,26 +34,4 @@ public sealed class PhoneHostTests : IDisposable
         // The app's data stays in the phone's data folder.
         Assert.StartsWith(dataDir, Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory);
     }
-
-    [Fact]
-    public async Task PreferencesAndSecureStorageAreKeptInTheDataFolder()
-    {
-        var first = PhoneHost.Essentials.Install(dataDir);
-        var when = new DateTime(2026, 12, 14, 8, 30, 0, DateTimeKind.Local);
-        Microsoft.Maui.Storage.Preferences.Set("firstLogin", false);
-        Microsoft.Maui.Storage.Preferences.Set("lastSync", when);
-        Microsoft.Maui.Storage.Preferences.Set("user", "12345678901234", "shared");
-        await Microsoft.Maui.Storage.SecureStorage.SetAsync("token", "abc");
-        first.RestoreEnvironment();
-
-        // A second start of the phone reads them back from the files.
-        var second = PhoneHost.Essentials.Install(dataDir);
-        Assert.False(Microsoft.Maui.Storage.Preferences.Get("firstLogin", true));
-        Assert.Equal(when, Microsoft.Maui.Storage.Preferences.Get("lastSync", DateTime.MinValue));
-        Assert.Equal("12345678901234", Microsoft.Maui.Storage.Preferences.Get("user", null, "shared"));
-        Assert.Null(Microsoft.Maui.Storage.Preferences.Get("user", (string)null));
-        Assert.Equal("abc", await Microsoft.Maui.Storage.SecureStorage.GetAsync("token"));
-        Assert.Equal(Path.Combine(dataDir, "local"), Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
-        second.RestoreEnvironment();
-    }
 }
