@@ -131,8 +131,6 @@ public partial class QuotasViewModel : HunterBackViewModelBase
             departmentalSpecies = speciesQuotas.Where(qsvm => !string.IsNullOrEmpty(qsvm.DepartmentCode)).ToObservable();
         }
 
-        Species = nationalSpecies;
-
         DeviceInformation deviceInformation = await deviceRepository.GetDeviceInformation(synchroClient.DeviceId);
 
         if (deviceInformation is not null)
@@ -151,6 +149,9 @@ public partial class QuotasViewModel : HunterBackViewModelBase
             Code = d.Code,
             FullName = d.Code + " - " + d.Name,
         }).ToObservable();
+        // Set after the departments: a picker keeps its selected index over a new item list, and
+        // selecting the remembered department again shows its list when the page comes back.
+        Species = nationalSpecies;
 
         // The switch is offered only when at least one departmental quota and one department
         // exist. For example, 3 departmental quotas but 0 departments hides it.
