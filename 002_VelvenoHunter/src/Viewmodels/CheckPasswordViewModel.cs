@@ -43,7 +43,7 @@ public partial class CheckPasswordViewModel : HunterPageViewModelBase
         await navigationService.NavigateBack();
     }
     /// <summary>
-    /// The birthday is read from secure storage. If reading it throws NullReferenceException, the
+    /// The birthday is read from secure storage. If none is stored (parsing null throws), the
     /// error is logged and the birthday field is shown; the date picked there is then sent.
     /// </summary>
     private async Task ValidateAsync()
@@ -56,7 +56,7 @@ public partial class CheckPasswordViewModel : HunterPageViewModelBase
             var bd = await SecureStorageHelper.GetSecuredString("birthday");
             (birthday, bdIsValid) = (DateTime.ParseExact(bd, "dd/MM/yyyy", null), false);
         }
-        catch (NullReferenceException e)
+        catch (ArgumentNullException e)
         {
             var extraProperties = LogServiceHelper.CreateLogInfo();
             extraProperties.Add("DeleteAccount", "Birthday is null in secureStorage");
@@ -71,9 +71,10 @@ public partial class CheckPasswordViewModel : HunterPageViewModelBase
         switch (await authenticationService.DeleteAccountAsync(Login, birthday, Password))
         {
             case DeleteAccountResultCode.Ok:
-                // Disconnects before navigating, so the login page opens with no active session.
+                // Disconnects before navigating, so the login page opens with no active session;
+                // the navigation restarts on it, as logout does.
                 await authenticationService.DisconnectAsync();
-                await navigationService.NavigateToAsync<LoginPage>(false);
+                await navigationService.Start<LoginPage>();
                 break;
             case DeleteAccountResultCode.Unauthorized:
                 await popupService.ErrorPopup(Strings.login_error_login_password);
