@@ -88,7 +88,8 @@ public static class IdentityRoutes
                     return Json(new SendSmsCodeResult { Result = AuthenticationResultType.InvalidGrant }, 400);
                 }
 
-                var code = Random.Shared.Next(0, 1_000_000).ToString("D6");
+                // Four digits: the app's code entry takes no more (VerifySmsCodePage MaxLength 4).
+                var code = Random.Shared.Next(0, 10_000).ToString("D4");
                 store.SmsCodes[userName] = new SmsCode(code, DateTime.Now + SmsCodeLifetime);
                 Console.WriteLine($"[sms] to {account.Phone} for {userName}: code {code}");
                 return Json(new SendSmsCodeResult { Result = AuthenticationResultType.Success, MaskedPhone = Mask(account.Phone) });

@@ -122,8 +122,8 @@ public partial class CreateAccountViewModel : HunterPageViewModelBase
     {
         IsLoading = true;
         // The date picker starts at this fixed birth date rather than an empty value, unless the
-        // login page passed one.
-        if (BirthDayDate == default)
+        // login page passed one (given no date, the picker writes back its minimum, 01/01/1900).
+        if (BirthDayDate <= new DateTime(1900, 1, 1))
             BirthDayDate = new DateTime(1985, 1, 1);
 
         PhoneCountries = await phoneDomain.GetPhoneCountries();
