@@ -13,9 +13,10 @@ public class AccountCreationTests : JobTestBase
 
     public AccountCreationTests(ITestOutputHelper output) : base(output) { }
 
-    /// <summary>Fills the create-account form from the login page and sends it.</summary>
+    /// <summary>Fills the create-account form from the login page and sends it (the new-season
+    /// popup comes half a second after the login page).</summary>
     string CreateAccount(string login, string birthday, string phone = "611223344", string confirm = "112233") => Run(
-        "dismiss", "tap Créer un compte", $"type Identifiant {login}", $"date {birthday}",
+        "wait 1", "dismiss", "tap Créer un compte", $"type Identifiant {login}", $"date {birthday}",
         $"type phone {phone}", "type passe 112233", $"type Confirm {confirm}", "tap Créer mon compte");
 
     [Fact]
@@ -71,7 +72,7 @@ public class AccountCreationTests : JobTestBase
     [Fact]
     public void AnUnknownHunterSignInOpensTheFormFilledWithWhatWasTyped()
     {
-        Run("dismiss", $"type Identifiant {NewLogin}", $"date {NewBirthday}", "type passe 112233", "tap Se connecter", "answer Oui");
+        Run("wait 1", "dismiss", $"type Identifiant {NewLogin}", $"date {NewBirthday}", "type passe 112233", "tap Se connecter", "answer Oui");
 
         var form = Assert.IsType<CreateAccountPage>(Phone.CurrentPage).ViewModel;
         Assert.Equal((NewLogin, new DateTime(1990, 7, 21), "112233"), (form.Login, form.BirthDayDate, form.Password));
