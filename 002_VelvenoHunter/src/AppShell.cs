@@ -51,5 +51,11 @@ public class AppShell : Shell
         public override Element GetOrCreate() => Resolver.Resolve<TPage>();
 
         public override Element GetOrCreate(IServiceProvider services) => Resolver.Resolve<TPage>();
+
+        // Routes are static: the shell made again after a logout registers the same factories,
+        // which Routing accepts only when they are equal.
+        public override bool Equals(object obj) => obj is ServiceRouteFactory<TPage>;
+
+        public override int GetHashCode() => typeof(TPage).GetHashCode();
     }
 }
