@@ -274,6 +274,8 @@ public sealed class Phone : IDisposable
     public void Dispose()
     {
         Ui.Dispose();
+        // The network switch is the process's: the next phone starts online.
+        Essentials.Connectivity.Set(Microsoft.Maui.Networking.NetworkAccess.Internet);
         Essentials.RestoreEnvironment();
         if (Current == this)
             Current = null;
