@@ -51,5 +51,10 @@ public class AppShell : Shell
         public override Element GetOrCreate() => Resolver.Resolve<TPage>();
 
         public override Element GetOrCreate(IServiceProvider services) => Resolver.Resolve<TPage>();
+
+        // A later AppShell (after a logout) registers the routes again: equal factories are allowed.
+        public override bool Equals(object obj) => obj is ServiceRouteFactory<TPage>;
+
+        public override int GetHashCode() => typeof(TPage).GetHashCode();
     }
 }
