@@ -102,8 +102,9 @@ public class TakeDetailsTests : JobTestBase
         var id = (await Resolver.Resolve<SQLiteAsyncConnection>().Table<Declaration>().FirstAsync()).Id;
         await Velveno.Hunter.Api.Client.Example.Program.Main(new[] { ServerUrl, "ia-result", id.ToString(), "1", "Bécasse des bois", "Jeune", "Femelle" });
 
-        Run("wait 11", "tap Historique", "tap #3");
-        var screen = Run("tap Voir les résultats");
+        var screen = Run("wait 11", "tap Historique", "tap #3");
+        Assert.Matches(@"IaResultsReady\s+Jeune\s+Femelle", screen);
+        screen = Run("tap Voir les résultats");
         Assert.IsType<ResultFeedBackPredictionPage>(Phone.CurrentPage);
         Assert.Contains("Jeune", screen);
         Assert.Contains("Femelle", screen);
