@@ -16,7 +16,6 @@ public class AccountTests : JobTestBase
     /// <summary>Signs in and opens the account page from the menu.</summary>
     string OpenAccount()
     {
-        Run("wait 1"); // the new-season popup comes half a second after the login page
         SignIn();
         return Run("tap #1", "tap GERER MON COMPTE");
     }

@@ -25,13 +25,6 @@ public class DeclarationTests : JobTestBase
         }
     }
 
-    /// <summary>Lets the new-season popup of the login page come up first (it can follow the first screen).</summary>
-    new string SignIn()
-    {
-        Run("wait 1");
-        return base.SignIn();
-    }
-
     static List<Grouping> LocalGroupings(string name) =>
         Resolver.Resolve<SQLiteAsyncConnection>().Table<Grouping>().Where(g => g.Name == name).ToListAsync().Result;
 

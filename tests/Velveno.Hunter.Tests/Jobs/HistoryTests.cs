@@ -28,18 +28,11 @@ public class HistoryTests : JobTestBase
             run(new[] { "answer Retour à l'accueil" });
     }
 
-    /// <summary>The new-season popup can come after the first screen: the app settles first.</summary>
-    void SignInOnceSettled()
-    {
-        Run("wait 1");
-        SignIn();
-    }
-
     string[] Items(string screen) => screen.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith('[') && l.Contains("] • ")).Select(l => l[(l.IndexOf("• ") + 2)..]).ToArray();
 
     void DeclareThree()
     {
-        SignInOnceSettled();
+        SignIn();
         Declare(Run, "Oiseaux de passage", "Bécasse des bois", 2, "40 - Landes");
         Declare(Run, "Petit gibier sédentaire", "Perdrix grise", 1, "80 - Somme");
         Declare(Run, "Oiseaux de passage", "Bécasse des bois", 1, "80 - Somme");
@@ -100,7 +93,7 @@ public class HistoryTests : JobTestBase
     [Fact]
     public void TheDateFilterRefusesASingleDateAndDatesInTheWrongOrder()
     {
-        SignInOnceSettled();
+        SignIn();
         Run("tap Historique", "tap Filtrer", "date #6 10/12/2026");
 
         var screen = Run("tap Filtrer");

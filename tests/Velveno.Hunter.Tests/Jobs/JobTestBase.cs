@@ -56,9 +56,12 @@ public abstract class JobTestBase : IAsyncLifetime
         return screen;
     }
 
-    /// <summary>Signs the seed's hunter in from the login page and waits for the home page.</summary>
+    /// <summary>Signs the seed's hunter in from the login page and waits for the home page. The
+    /// login page's new-season popup comes half a second after its first screen: it is let come up
+    /// first.</summary>
     protected string SignIn()
     {
+        Run("wait 1");
         if (Phone.Popups.Count > 0)
             Run("dismiss");
         return Run($"type Identifiant {Login}", $"date {Birthday}", $"type passe {Password}", "tap Se connecter", "answer Ok");

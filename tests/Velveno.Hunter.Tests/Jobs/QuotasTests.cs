@@ -9,13 +9,6 @@ public class QuotasTests : JobTestBase
 {
     public QuotasTests(ITestOutputHelper output) : base(output) { }
 
-    /// <summary>Lets the new-season popup of the login page come up first (it can follow the first screen).</summary>
-    new string SignIn()
-    {
-        Run("wait 1");
-        return base.SignIn();
-    }
-
     [Fact]
     public void AfterADeclarationAndASyncTheQuotasListShowsTheGroupingsTotalsPerDepartment()
     {

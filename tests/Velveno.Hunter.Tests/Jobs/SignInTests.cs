@@ -12,13 +12,6 @@ public class SignInTests : JobTestBase
 {
     public SignInTests(ITestOutputHelper output) : base(output) { }
 
-    /// <summary>Lets the new-season popup of the login page come up first (it follows the first screen).</summary>
-    new string SignIn()
-    {
-        Run("wait 1");
-        return base.SignIn();
-    }
-
     /// <summary>Types the three fields, taps sign in and returns the dialog it raised (left open).</summary>
     Dialog TrySignIn(string login, string birthday, string password)
     {

@@ -20,10 +20,9 @@ public class SynchroTests : JobTestBase
 
     static SQLiteAsyncConnection Db => Resolver.Resolve<SQLiteAsyncConnection>();
 
-    /// <summary>Lets the new-season popup come up, signs in and lets the first sync end.</summary>
+    /// <summary>Signs in and lets the first sync end.</summary>
     new void SignIn()
     {
-        Run("wait 1");
         base.SignIn();
         Run("wait 2");
     }

@@ -14,19 +14,12 @@ public class TakeDetailsTests : JobTestBase
 {
     public TakeDetailsTests(ITestOutputHelper output) : base(output) { }
 
-    /// <summary>The new-season popup can come after the first screen: the app settles first.</summary>
-    void SignInOnceSettled()
-    {
-        Run("wait 1");
-        SignIn();
-    }
-
     HistoryDeclarationViewModel Shown => ((HistoryDetailsViewModel)Phone.CurrentPage.BindingContext).CurrentDeclaration;
 
     /// <summary>Signs in, declares and opens the declaration's details from the history.</summary>
     string OpenDetails(string category, string species, int quantity)
     {
-        SignInOnceSettled();
+        SignIn();
         HistoryTests.Declare(Run, category, species, quantity, "80 - Somme");
         return Run("tap Historique", "tap #3");
     }
@@ -97,7 +90,7 @@ public class TakeDetailsTests : JobTestBase
     [Fact]
     public async Task AValidatedAiFeedbackReachesTheServerAsEvaluated()
     {
-        SignInOnceSettled();
+        SignIn();
         HistoryTests.Declare(Run, "Oiseaux de passage", "Bécasse des bois", 1, "80 - Somme");
         var id = (await Resolver.Resolve<SQLiteAsyncConnection>().Table<Declaration>().FirstAsync()).Id;
         await Velveno.Hunter.Api.Client.Example.Program.Main(new[] { ServerUrl, "ia-result", id.ToString(), "1", "Bécasse des bois", "Jeune", "Femelle" });
@@ -120,7 +113,7 @@ public class TakeDetailsTests : JobTestBase
     [Fact]
     public async Task ThePushMessageOpensTheTakesDetails()
     {
-        SignInOnceSettled();
+        SignIn();
         HistoryTests.Declare(Run, "Oiseaux de passage", "Bécasse des bois", 2, "80 - Somme");
         var id = (await Resolver.Resolve<SQLiteAsyncConnection>().Table<Declaration>().FirstAsync()).Id;
 
