@@ -20,7 +20,8 @@ public class BackOfficeTests : JobTestBase
     [Fact]
     public async Task AHunterIsAuthorizedThenRevokedAndTheExportListsASynchronisedDeclaration()
     {
-        var groupings = new HunterGroupingClient(new HttpClientProxy(Http));
+        IHttpClient client = new HttpClientProxy(Http);
+        var groupings = new HunterGroupingClient(client);
         Assert.Equal(1, (await groupings.InsertOrUpdate(1, 20, "80", 3, DateTime.Now)).NumbersOfLine);
         Assert.Equal(1, (await groupings.Delete(1, 20, "80", 3)).NumbersOfLine);
         Assert.Equal(0, (await groupings.Delete(1, 20, "80", 3)).NumbersOfLine);
@@ -29,7 +30,7 @@ public class BackOfficeTests : JobTestBase
         HistoryTests.Declare(Run, "Oiseaux de passage", "Bécasse des bois", 1, "80 - Somme");
         var id = (await Resolver.Resolve<SQLiteAsyncConnection>().Table<Declaration>().FirstAsync()).Id;
 
-        var export = new DataExportClient(new HttpClientProxy(Http));
+        var export = new DataExportClient(client);
         Assert.Contains(id.ToString(), await (await export.GetReporting(Season)).Content.ReadAsStringAsync());
         Assert.Contains(id.ToString(), await (await export.GetReporting(Season, "80")).Content.ReadAsStringAsync());
         Assert.DoesNotContain(id.ToString(), await (await export.GetReporting(Season, "40")).Content.ReadAsStringAsync());
