@@ -14,11 +14,11 @@ namespace Velveno.Hunter.Api.Client
         }
 
         /// <summary>
-        /// The response is not inspected, so a server error status does not throw here.
+        /// A server error status throws an HttpRequestException.
         /// </summary>
         public async Task InsertOrUpdate(AppVersionDto dto)
         {
-            await httpClient.PostAsync("/appversion", dto);
+            (await httpClient.PostAsync("/appversion", dto)).EnsureSuccessStatusCode();
         }
     }
 }

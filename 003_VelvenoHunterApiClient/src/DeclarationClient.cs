@@ -17,13 +17,13 @@ namespace Velveno.Hunter.Api.Client
         public async Task UpdateDetails(DeclarationDetailsDto dto)
         {
             // The declaration id is taken from the DTO, so it must be set before the call.
-            await httpClient.PostAsync($"/declaration/{dto.DeclarationId}/details", dto);
+            (await httpClient.PostAsync($"/declaration/{dto.DeclarationId}/details", dto)).EnsureSuccessStatusCode();
         }
         
         public async Task NotifyIaReady(DeclarationDetailsDto dto)
         {
             // Posts an empty string as body; only the ids in the path carry information.
-            await httpClient.PostAsync($"/declaration/{dto.DeclarationId}/notifyIaReady/{dto.IdTake}", "");
+            (await httpClient.PostAsync($"/declaration/{dto.DeclarationId}/notifyIaReady/{dto.IdTake}", "")).EnsureSuccessStatusCode();
         }
     }
 }

@@ -14,11 +14,11 @@ namespace Velveno.Hunter.Api.Client
         }
 
         /// <summary>
-        /// Response is ignored; failures surface only as exceptions from the transport.
+        /// A server error status throws an HttpRequestException, as transport failures do.
         /// </summary>
         public async Task InsertOrUpdate(DepartmentDto dto)
         {
-            await httpClient.PostAsync("/department", dto);
+            (await httpClient.PostAsync("/department", dto)).EnsureSuccessStatusCode();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Velveno.Hunter.Api.Client
 
         public async Task InsertOrUpdate(GroupingDto dto)
         {
-            await httpClient.PostAsync("/grouping", dto);
+            (await httpClient.PostAsync("/grouping", dto)).EnsureSuccessStatusCode();
         }
 
         /// <summary>

@@ -31,8 +31,8 @@ namespace Velveno.Hunter.Api.Client
                 await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/{departmentCode}?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false) :
                 await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false);
 
-            // The status is not checked; an error body that is not JSON makes deserialization
-            // throw, and a literal null returns null.
+            // An error status throws an HttpRequestException; a literal null returns null.
+            result.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<HunterGroupingAuthorizationUpdate>(await result.Content.ReadAsStringAsync().ConfigureAwait(false));
         }
 
@@ -55,6 +55,7 @@ namespace Velveno.Hunter.Api.Client
                 await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/{departmentCode}/delete?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false) :
                 await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/delete?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false);
 
+            result.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<HunterGroupingAuthorizationUpdate>(await result.Content.ReadAsStringAsync().ConfigureAwait(false));
         }      
     }

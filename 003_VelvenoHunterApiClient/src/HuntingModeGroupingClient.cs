@@ -19,7 +19,7 @@ namespace Velveno.Hunter.Api.Client
         /// </summary>
         public async Task InsertOrUpdate(HuntingModeGroupingDto dto)
         {
-            await httpClient.PostAsync("/huntingmodegrouping", dto);
+            (await httpClient.PostAsync("/huntingmodegrouping", dto)).EnsureSuccessStatusCode();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Velveno.Hunter.Api.Client
         public async Task InsertOrUpdate(int referenceId, List<QuotaDto> dto, string departmentCode)
         {
             // A null or empty department code leaves out the query parameter.
-            await httpClient.PostAsync($"/quota/{referenceId}" + (string.IsNullOrEmpty(departmentCode) ? "" : "?departmentCode=" + departmentCode), dto).ConfigureAwait(false);
+            (await httpClient.PostAsync($"/quota/{referenceId}" + (string.IsNullOrEmpty(departmentCode) ? "" : "?departmentCode=" + departmentCode), dto).ConfigureAwait(false)).EnsureSuccessStatusCode();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Velveno.Hunter.Api.Client
 
         public async Task InsertOrUpdate(SpeciesCategoryDto dto)
         {
-            await httpClient.PostAsync("/speciescategory", dto);
+            (await httpClient.PostAsync("/speciescategory", dto)).EnsureSuccessStatusCode();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Velveno.Hunter.Api.Client
 
         public async Task InsertOrUpdate(SpeciesDto dto)
         {
-            await httpClient.PostAsync("/species", dto);
+            (await httpClient.PostAsync("/species", dto)).EnsureSuccessStatusCode();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Velveno.Hunter.Api.Client
 
         public async Task InsertOrUpdate(SpeciesGroupingDto dto)
         {
-            await httpClient.PostAsync("/speciesgrouping", dto).ConfigureAwait(false);
+            (await httpClient.PostAsync("/speciesgrouping", dto).ConfigureAwait(false)).EnsureSuccessStatusCode();
         }
         
         /// <summary>
@@ -42,7 +42,7 @@ namespace Velveno.Hunter.Api.Client
         /// </summary>
         public async Task Delete(SpeciesGroupingDto dto)
         {
-            await httpClient.PostAsync("/speciesgrouping/delete", dto).ConfigureAwait(false);
+            (await httpClient.PostAsync("/speciesgrouping/delete", dto).ConfigureAwait(false)).EnsureSuccessStatusCode();
         }
     }
 }

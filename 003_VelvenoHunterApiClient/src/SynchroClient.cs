@@ -153,7 +153,8 @@ namespace Velveno.Hunter.Api.Client
 
             var declarationDetails = await this.db.GetDeclarationDetails(lastClientSynchro);
             synchroEntities.AddRange(declarationDetails);
-            await this.client.PostAsync($"/synchro/{DeviceId}", synchroEntities);
+            // A refused push throws, so the run stops before the last sync time moves on.
+            (await this.client.PostAsync($"/synchro/{DeviceId}", synchroEntities)).EnsureSuccessStatusCode();
         }
 
         private async Task Pull(bool force)

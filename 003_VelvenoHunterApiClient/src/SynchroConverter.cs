@@ -11,11 +11,13 @@ namespace Velveno.Hunter.Api.Client
     /// </summary>
     public class SynchroConverter : JsonConverter
     {
-        private bool canWrite = true;
+        // One instance serves every thread, so the flag is kept per thread.
+        [ThreadStatic]
+        private static bool isWriting;
 
         public override bool CanWrite
         {
-            get { return this.canWrite; }
+            get { return !isWriting; }
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -27,10 +29,17 @@ namespace Velveno.Hunter.Api.Client
             }
 
             // Writing is turned off during FromObject so the nested serialization does not call
-            // back into this converter. If FromObject throws, the flag stays false.
-            this.canWrite = false;
-
-            var t = JToken.FromObject(value, serializer);
+            // back into this converter; it is turned on again even if FromObject throws.
+            isWriting = true;
+            JToken t;
+            try
+            {
+                t = JToken.FromObject(value, serializer);
+            }
+            finally
+            {
+                isWriting = false;
+            }
 
             if (t.Type != JTokenType.Object)
             {
@@ -44,8 +53,6 @@ namespace Velveno.Hunter.Api.Client
                 o.AddFirst(new JProperty("typename", new JValue(value.GetType().Name)));
                 o.WriteTo(writer);
             }
-
-            this.canWrite = true;
         }
 
         public override Object ReadJson(JsonReader reader, Type objectType, Object existingValue, JsonSerializer serializer)

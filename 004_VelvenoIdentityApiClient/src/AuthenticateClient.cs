@@ -109,12 +109,11 @@ namespace Velveno.Identity.Api.Client
 
 		public async Task SavePassword(string token, string newPassword)
 		{
-			// Sets the bearer header on the shared HttpClient, so it stays on every later request
-			// made through it.
-			httpClient.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse($"bearer {token}");
-
-			// The password is sent as a bare JSON string, quotes included.
-			await httpClient.PostAsync("/account/password/", new StringContent(JsonConvert.SerializeObject(newPassword), Encoding.UTF8, "application/json"));
+			// The bearer header goes on this request alone. The password is sent as a bare JSON
+			// string, quotes included; a refusal throws an HttpRequestException.
+			var request = new HttpRequestMessage(HttpMethod.Post, "/account/password/") { Content = new StringContent(JsonConvert.SerializeObject(newPassword), Encoding.UTF8, "application/json") };
+			request.Headers.Authorization = AuthenticationHeaderValue.Parse($"bearer {token}");
+			(await httpClient.SendAsync(request)).EnsureSuccessStatusCode();
 		}
 
 		public async Task<List<UserAccount>> GetUsers()
@@ -135,10 +134,10 @@ namespace Velveno.Identity.Api.Client
 
 		public async Task SavePhone(string token, string phone)
 		{
-			// Same shared-header effect as SavePassword.
-			httpClient.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse($"bearer {token}");
-
-			await httpClient.PostAsync("/account/phone/", new StringContent(JsonConvert.SerializeObject(phone), Encoding.UTF8, "application/json"));
+			// Same per-request header and refusal as SavePassword.
+			var request = new HttpRequestMessage(HttpMethod.Post, "/account/phone/") { Content = new StringContent(JsonConvert.SerializeObject(phone), Encoding.UTF8, "application/json") };
+			request.Headers.Authorization = AuthenticationHeaderValue.Parse($"bearer {token}");
+			(await httpClient.SendAsync(request)).EnsureSuccessStatusCode();
 		}
 
 		/// <summary>
@@ -162,9 +161,13 @@ namespace Velveno.Identity.Api.Client
 			return JsonConvert.DeserializeObject<CreatedUser>(content);
 		}
 
+		/// <summary>
+		/// A refusal, such as an unknown login, throws an HttpRequestException.
+		/// </summary>
 		public async Task DeleteController(string username)
 		{
 			var response = await httpClient.PostAsync($"/account/delete/controller/{username}", new StringContent(""));
+			response.EnsureSuccessStatusCode();
 		}
 
 		/// <summary>

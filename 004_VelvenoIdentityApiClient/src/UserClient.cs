@@ -22,10 +22,6 @@ namespace Velveno.Identity.Api.Client
 
 		public async Task<DeleteUserResultCode> DeleteUser(string token, string username, DateTime birthday, string password)
 		{
-			// Like AuthenticateClient, this overwrites the shared HttpClient's default header for
-			// later requests too.
-			httpClient.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse($"bearer {token}");
-
       // Builds the same "login-yyyy-MM-dd" username used for hunter sign-in.
       var clientId = $"{username}-{birthday:yyyy-MM-dd}";
       var userDelete = new
@@ -37,7 +33,10 @@ namespace Velveno.Identity.Api.Client
 
       var requestContent = JsonConvert.SerializeObject(userDelete);
 
-      var response = await httpClient.PostAsync("/user/delete", new StringContent(requestContent, Encoding.UTF8, "application/json"));
+      // The token goes on this request alone, not on the shared HttpClient.
+      var request = new HttpRequestMessage(HttpMethod.Post, "/user/delete") { Content = new StringContent(requestContent, Encoding.UTF8, "application/json") };
+      request.Headers.Authorization = AuthenticationHeaderValue.Parse($"bearer {token}");
+      var response = await httpClient.SendAsync(request);
 			// Only 200 and 401 are told apart; every other status, including other success codes,
 			// maps to Error.
 			switch (response.StatusCode)

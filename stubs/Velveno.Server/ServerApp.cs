@@ -44,19 +44,9 @@ public static class ServerApp
         return app;
     }
 
-    // The 003 SynchroConverter keeps a flag in its one shared instance, so serialization is
-    // done one at a time.
-    private static readonly object JsonLock = new();
-
     public static IResult Json(object value, int status = 200)
     {
-        string text;
-        lock (JsonLock)
-        {
-            text = JsonConvert.SerializeObject(value);
-        }
-
-        return Results.Text(text, "application/json; charset=utf-8", Encoding.UTF8, status);
+        return Results.Text(JsonConvert.SerializeObject(value), "application/json; charset=utf-8", Encoding.UTF8, status);
     }
 
     public static async Task<string> ReadBody(HttpRequest request)
@@ -74,9 +64,6 @@ public static class ServerApp
             return default;
         }
 
-        lock (JsonLock)
-        {
-            return JsonConvert.DeserializeObject<T>(text);
-        }
+        return JsonConvert.DeserializeObject<T>(text);
     }
 }

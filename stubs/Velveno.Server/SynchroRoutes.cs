@@ -272,18 +272,18 @@ public static class SynchroRoutes
         };
 
         // The thresholds and their order are those of DeclarationService.UpdateQuotaOnSpeciesAsync
-        // (its Red, Orange and Black are Warn, WarnCheck and Blocked).
+        // (level 1 orange, level 2 red, the maximum blocked).
         grouping.CollectivePin = grouping.MaxCollective == null && grouping.Level1Collective == null && grouping.Level2Collective == null
             ? CollectivePin.None
             : CollectivePin.Check;
         if (grouping.Level1Collective != null && grouping.TotalCollective >= grouping.Level1Collective)
         {
-            grouping.CollectivePin = CollectivePin.Warn;
+            grouping.CollectivePin = CollectivePin.WarnCheck;
         }
 
         if (grouping.Level2Collective != null && grouping.TotalCollective >= grouping.Level2Collective)
         {
-            grouping.CollectivePin = CollectivePin.WarnCheck;
+            grouping.CollectivePin = CollectivePin.Warn;
         }
 
         if (grouping.MaxCollective != null && grouping.TotalCollective >= grouping.MaxCollective)

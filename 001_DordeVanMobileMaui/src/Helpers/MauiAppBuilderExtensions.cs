@@ -138,7 +138,7 @@ public static partial class MauiAppBuilderExtensions
                 .AddConfiguration(config);
 
             // GetRequiredSection throws if "AppConfig" is absent. That failure, like a missing
-            // file, lands in the catch, so no config model is registered.
+            // file, lands in the catch and stops the startup.
             var appConfig = config
                 .GetRequiredSection("AppConfig")
                 .Get(appConfigType);
@@ -149,8 +149,9 @@ public static partial class MauiAppBuilderExtensions
         }
         catch (Exception e)
         {
-            // Errors are only logged, and the builder is returned so startup continues.
+            // Errors are logged, then passed on: without its config the app cannot start.
             Console.WriteLine(e);
+            throw;
         }
 
         return mauiAppBuilder;

@@ -23,14 +23,14 @@ namespace DordeVan.Mobile.Maui.Infrastructure
             canExecute = false;
             // Command must be set before StartLoading or StopLoading is called, otherwise this
             // line throws.
-            Command.CanExecute(default);
+            Command.NotifyCanExecuteChanged();
         }
 
         public void StopLoading()
         {
             loadingHandler?.StopLoading();
             canExecute = true;
-            Command.CanExecute(default);
+            Command.NotifyCanExecuteChanged();
         }
 
         public bool CanExecute() => canExecute;

@@ -43,7 +43,7 @@ namespace DordeVan.Mobile.Maui.Presenter
                 // SetDecorFitsSystemWindows exists only from Android API 30, so older versions
                 // rely on the translucent flag alone.
                 if (OperatingSystem.IsAndroidVersionAtLeast(30))
-                    Platform.CurrentActivity.Window.SetDecorFitsSystemWindows(HasTranslucentStatusBar);
+                    Platform.CurrentActivity.Window.SetDecorFitsSystemWindows(!HasTranslucentStatusBar);
             }
             else
 #endif
@@ -60,9 +60,8 @@ namespace DordeVan.Mobile.Maui.Presenter
             ViewModel.UnRegisterEvent();
             ViewModel.RegisterEvent();
 
-            // ConfigureAwait(false) lets the page's own event registration after this line run off
-            // the UI thread.
-            await ViewModel.InitAsync().ConfigureAwait(false);
+            // The page's own event registration below runs back on the UI thread.
+            await ViewModel.InitAsync();
 
             // Page events are registered only after InitAsync completes, so overrides can rely on
             // initialised view model state.

@@ -99,13 +99,13 @@ public class NavigationService : INavigationService
 		return InternalNavigationPageShowPopup(view);
 	}
 
-	public Task NavigateToSpecificPath<TPage, TParameter>(string path, TParameter parameter = null, bool cleanHistory = true) where TParameter : class
+	public async Task NavigateToSpecificPath<TPage, TParameter>(string path, TParameter parameter = null, bool cleanHistory = true) where TParameter : class
 	{
 		if (isShell == false)
 			throw new NotImplementedException();
 
 		if (parameter == null)
-			NavigateRoot();
+			await NavigateRoot();
 
 		var parameters = new Dictionary<string, object>
 		{
@@ -124,7 +124,7 @@ public class NavigationService : INavigationService
 		if (Application.Current?.MainPage?.GetType() == typeof(TPage))
 			Application.Current.MainPage = appShellFactory.Create();
 
-		return Shell.Current.GoToAsync(route, parameters);
+		await Shell.Current.GoToAsync(route, parameters);
 	}
 
 	static Task InternalShellNavigateToAsync<TPage, TParameter>(TParameter parameter = null)
@@ -280,6 +280,9 @@ public class NavigationService : INavigationService
 		where TPage : Page
 		where TParameter : class
 	{
+		if (isShell == false)
+			return InternalNavigationPageBackTo<TPage>();
+
 		return InternalShellBackTo<TPage, TParameter>(parameter);
 	}
 
@@ -309,8 +312,9 @@ public class NavigationService : INavigationService
 		var stackNavigation = Shell.Current.CurrentState.Location.ToString();
 
 		// For location "//Home/List/Detail" and page "List", the index is 7 + 4 = 11, giving
-		// "//Home/List".
-		int pageToNavigateToIndex = stackNavigation.IndexOf(pageName) + pageName.Length;
+		// "//Home/List"; a page that is not in the location gives an empty route.
+		int pageIndex = stackNavigation.IndexOf(pageName);
+		int pageToNavigateToIndex = pageIndex < 0 ? 0 : pageIndex + pageName.Length;
 
 		var backTo = stackNavigation.Substring(0, pageToNavigateToIndex);
 

@@ -10,9 +10,9 @@ public class IaStateToOkNOkConverter : IValueConverter
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        // A null state shows the green check, unlike the colour converter, which shows black.
+        // A null state has reached no step, so it shows the red cross.
         if (value == null)
-            return "check_icon_green";
+            return "cross_icon_red";
 
         var iconParam = parameter as string;
         switch (iconParam)

@@ -28,11 +28,11 @@ public class AppVersionDomain
     public async Task<UpdateVersionInfo> CheckAppVersion()
     {
         var versionInfo = new UpdateVersionInfo();
-        // When the build is unreadable or not positive, currentBuild stays 0 or below, so the
-        // query still runs and every stored version with a positive build counts as newer.
+        // When the build is unreadable or not positive, no version counts as newer.
         if (!int.TryParse(VersionTracking.CurrentBuild, out int currentBuild) || currentBuild <= 0)
         {
             versionInfo.Available = false;
+            return versionInfo;
         }
                
         // Ordered by publishing date, newest first, so the FirstOrDefault calls below pick the

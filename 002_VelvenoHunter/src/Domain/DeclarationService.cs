@@ -234,12 +234,12 @@ public class DeclarationService
         // Set the pin color
         if(grouping.Level1Collective != null && grouping.TotalCollective >= grouping.Level1Collective)
         {
-            grouping.CollectivePin = CollectivePin.Warn;
+            grouping.CollectivePin = CollectivePin.WarnCheck;
         }
 
         if(grouping.Level2Collective != null && grouping.TotalCollective >= grouping.Level2Collective)
         {
-            grouping.CollectivePin = CollectivePin.WarnCheck;
+            grouping.CollectivePin = CollectivePin.Warn;
         }
 
         if(grouping.MaxCollective != null && grouping.TotalCollective >= grouping.MaxCollective)

@@ -49,13 +49,12 @@ public class PhoneDomain
             var parsedNumber = phoneUtil.Parse(phoneNumber, "");
 
             var regionCode = phoneUtil.GetRegionCodeForNumber(parsedNumber);
-            // Despite the method's name, this returns true when the number is valid, and false
-            // when it is invalid or cannot be parsed.
-            return phoneUtil.IsValidNumberForRegion(parsedNumber, regionCode);
+            // True when the number is invalid or cannot be parsed.
+            return !phoneUtil.IsValidNumberForRegion(parsedNumber, regionCode);
         }
         catch (NumberParseException)
         {
-            return false;
+            return true;
         }
     }
 }

@@ -77,15 +77,15 @@ public class QuotaDomain
 
         // The date is stored only after every grouping is saved. If the loop is interrupted, the
         // whole reset runs again on the next call.
-        Microsoft.Maui.Storage.Preferences.Set("last_reset", currentDatetime.ToString("yyyy-MM-dd"));
+        Microsoft.Maui.Storage.Preferences.Set("last_reset", currentDatetime.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public bool IsSeasonDifferent(DateTime currentDatetime, DateTime dateTime)
     {
         // Going from 2023-08-10 to 2024-03-01 gives false, because both dates fall in the same
         // July–June season.
-        if ((currentDatetime.Month >= 7 && dateTime.Month <= 6 && dateTime.Year == currentDatetime.Year)
-            || (currentDatetime.Year > dateTime.Year && currentDatetime.Month >= 7) || (currentDatetime.Year > dateTime.Year && dateTime.Month <= 6))
+        if ((currentDatetime.Month >= 7 ? currentDatetime.Year : currentDatetime.Year - 1)
+            > (dateTime.Month >= 7 ? dateTime.Year : dateTime.Year - 1))
         {
             return true;
         }

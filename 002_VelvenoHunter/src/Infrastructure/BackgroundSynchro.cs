@@ -184,13 +184,13 @@ public partial class BackgroundSynchro : ObservableObject, DordeVan.Mobile.Maui.
             synchroClient.Platform = DeviceInfo.Current.Platform.ToString();
 
         // Failures other than network ones are logged with the hunter and device ids and do not
-        // fail the sync.
+        // fail the sync; network ones go on to HandleHttpErrorsOnSynchro.
         try
         {
             await synchroClient.Run(accessToken, DateTime.Now, true)
                 .ConfigureAwait(false);
         }
-        catch (Exception ex)
+        catch (Exception ex) when (ex is not HttpRequestException and not TaskCanceledException and not System.Net.WebException)
         {
             var additionalInfo = new Dictionary<string, string>
             {

@@ -143,7 +143,7 @@ namespace Velveno.Hunter.Repositories
 
 			// Saved only after all groupings are written, so a failure part way leaves the reset
 			// to run again.
-			Preferences.Set("last_reset", currentDatetime.ToString("yyyy-MM-dd"));
+			Preferences.Set("last_reset", currentDatetime.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
 }

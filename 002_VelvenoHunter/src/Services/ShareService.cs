@@ -84,9 +84,8 @@ public class ShareService : IShareService
         {
             cachePath.Mkdirs();
             var file2 = new Java.IO.File(cachePath, "shared_image.png");
-            // OpenOrCreate does not truncate the file. A new image smaller than the old one would
-            // keep the old tail bytes.
-            var streamImg = new System.IO.FileStream(file2.Path, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+            // Create truncates the file, so a smaller image keeps none of the old one's bytes.
+            var streamImg = new System.IO.FileStream(file2.Path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
             // PNG is lossless, so the quality value of 70 is ignored.
             bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png!, 70, streamImg);
             streamImg.Flush();
@@ -95,7 +94,7 @@ public class ShareService : IShareService
             // The authority must match the provider declared in the manifest.
             uri = AndroidX.Core.Content.FileProvider.GetUriForFile(context, "com.mydomain.fileprovider", file2);
         }
-        catch (Java.IO.IOException ex)
+        catch (Exception ex) when (ex is Java.IO.IOException or System.IO.IOException or UnauthorizedAccessException)
         {
             Android.Util.Log.Debug("TAG", "IOException while trying to write file for sharing: " + ex.Message);
         }

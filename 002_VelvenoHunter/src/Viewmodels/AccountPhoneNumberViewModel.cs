@@ -122,7 +122,17 @@ public partial class AccountPhoneNumberViewModel : HunterPageViewModelBase
         // The stored number is the country prefix followed directly by the typed digits, with no
         // separator. For example, prefix "+33" and input "612345678" give "+33612345678".
         var phoneNumber = SelectedPhoneCountry.Value + this.Phone;
-        await this.authenticateClient.SavePhone(accessToken, phoneNumber);
+        try
+        {
+            await this.authenticateClient.SavePhone(accessToken, phoneNumber);
+        }
+        catch (HttpRequestException)
+        {
+            // Refused or not sent: the number stays as it was.
+            IsLoading = false;
+            await this.popupService.ErrorPopup(Strings.error_generic);
+            return;
+        }
 
         // AccountViewModel reads this same "phone_number" key when it resumes, so it shows the new
         // number after the back navigation.
@@ -151,7 +161,7 @@ public partial class AccountPhoneNumberViewModel : HunterPageViewModelBase
 
     private async Task<bool> IsPhoneNotValidAsync()
     {
-        if (!this.phoneDomain.PhoneNumberIsNotValid(SelectedPhoneCountry.Value + this.Phone))
+        if (this.phoneDomain.PhoneNumberIsNotValid(SelectedPhoneCountry.Value + this.Phone))
         {
             IsPhoneValid = false;
             await this.popupService.ErrorPopup(Strings.create_account_error_phone);

@@ -100,7 +100,17 @@ public partial class ChangePasswordBySmsCodeViewModel : HunterPageViewModelBase
 
         // After saving, the user is signed in with the new password and enters the app at
         // HomePage. The reset screen is not popped.
-        await this.authenticateClient.SavePassword(accessToken, this.Password);
+        try
+        {
+            await this.authenticateClient.SavePassword(accessToken, this.Password);
+        }
+        catch (HttpRequestException)
+        {
+            // Refused or not sent: the password stays as it was.
+            IsLoading = false;
+            await this.popupService.ErrorPopup(Strings.error_generic);
+            return;
+        }
 
         IsLoading = false;
         await this.popupService.InfoPopup("Votre mot de passe à bien été changé.");

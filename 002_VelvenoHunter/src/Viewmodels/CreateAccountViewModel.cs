@@ -268,7 +268,7 @@ public partial class CreateAccountViewModel : HunterPageViewModelBase
     {
         // The phone is validated on the same country-plus-number string that is sent to the
         // server.
-        if (!this.phoneDomain.PhoneNumberIsNotValid(this.SelectedPhoneCountry.Value + Phone))
+        if (this.phoneDomain.PhoneNumberIsNotValid(this.SelectedPhoneCountry.Value + Phone))
         {
             IsPhoneValid = false;
             await popupService.ErrorPopup(Strings.create_account_error_phone);

@@ -106,7 +106,7 @@ public partial class HistoryDetailsViewModel : HunterPageViewModelBase
 
             // Rebuilds only after the first init and when the requested catch differs from the one
             // on screen.
-            if (hasInit && CurrentDeclaration.IdTakeTarget != null && CurrentDetailsItem.IaDetails.IdTake != CurrentDeclaration.IdTakeTarget)
+            if (hasInit && CurrentDeclaration.IdTakeTarget != null && CurrentDetailsItem.IaDetails?.IdTake != CurrentDeclaration.IdTakeTarget)
             {
                 // Not awaited, so the rebuild runs in the background.
                 FillDetailsItems();
@@ -136,7 +136,9 @@ public partial class HistoryDetailsViewModel : HunterPageViewModelBase
             // Counter and IdTake use the same numbering: seasonal total plus position within the
             // declaration.
             var detailsViewModel = DetailsItems.FirstOrDefault(di => di.Counter == declarationDetails.IdTake);
-            if (detailsViewModel == null)
+            // A catch shown without a local details row gets its results when the page is built
+            // again.
+            if (detailsViewModel?.IaDetails == null)
             {
                 continue;
             }

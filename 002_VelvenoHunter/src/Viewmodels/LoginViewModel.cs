@@ -159,8 +159,7 @@ namespace Velveno.Hunter.Viewmodels
                 // Seasons turn over on 1 July. The stored login is cleared when the last login
                 // falls in an earlier season, e.g. last login in March 2024 and now August 2024,
                 // or last login in May 2023 and now March 2024.
-                if ((curentDatetime.Month >= 7 && oldDate.Month <= 6 && oldDate.Year == curentDatetime.Year) ||
-                    ((curentDatetime.Year > oldDate.Year && curentDatetime.Month >= 7) || (curentDatetime.Year > oldDate.Year && oldDate.Month <= 6)))
+                if (QuotaService.IsSeasonDifferent(curentDatetime, oldDate))
                 {
                     Login = null;
                     BirthDayDate = new DateTime(1985, 1, 1);

@@ -104,6 +104,11 @@ namespace Velveno.Hunter.Viewmodels
                     await popupService.Popup(Strings.sendsms_popup_subject_success, string.Format(Strings.sendsms_popup_message_success, result.MaskedPhone), Strings.sendsms_popup_button_success);
                     await this.navigationService.NavigateToAsync<VerifySmsCodePage, SmsCodeParameter>(new SmsCodeParameter{ Login = Login, Birthday = BirthDayDate }, false);
                 }
+                else
+                {
+                    IsLoading = false;
+                    await popupService.ErrorPopup(Strings.sendsms_error_popup_error_happened);
+                }
             }
             catch (Exception e)
             {

@@ -112,8 +112,7 @@ public partial class SpeciesViewModel : HunterBackViewModelBase
 
         // Categories are built from the species just loaded, so only categories of species
         // available in this mode appear.
-        var speciesCategories = await this.speciesRepository.GetSpeciesCategoriesAsync(this.species)
-                                                            .ConfigureAwait(false);
+        var speciesCategories = await this.speciesRepository.GetSpeciesCategoriesAsync(this.species);
 
         this.SpeciesCategories = speciesCategories.ToObservable();
 

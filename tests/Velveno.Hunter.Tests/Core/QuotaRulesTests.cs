@@ -35,10 +35,10 @@ public class QuotaRulesTests : IAsyncLifetime
         var declaration = new Declaration { Id = Guid.NewGuid(), Quantity = 2 };
 
         await service.UpdateQuotaOnSpeciesAsync(grouping, declaration, 2);
-        Assert.Equal(CollectivePin.Warn, (await db.GetAsync<Grouping>(grouping.Id)).CollectivePin);
+        Assert.Equal(CollectivePin.WarnCheck, (await db.GetAsync<Grouping>(grouping.Id)).CollectivePin);
 
         await service.UpdateQuotaOnSpeciesAsync(grouping, declaration, 2);
-        Assert.Equal(CollectivePin.WarnCheck, (await db.GetAsync<Grouping>(grouping.Id)).CollectivePin);
+        Assert.Equal(CollectivePin.Warn, (await db.GetAsync<Grouping>(grouping.Id)).CollectivePin);
 
         await service.UpdateQuotaOnSpeciesAsync(grouping, declaration, 2);
         var stored = await db.GetAsync<Grouping>(grouping.Id);

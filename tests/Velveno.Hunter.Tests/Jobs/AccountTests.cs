@@ -2,6 +2,7 @@
 using Microsoft.Maui.Storage;
 using PhoneHost;
 using Velveno.Hunter.Presenter;
+using Velveno.Hunter.Presenter.Controls;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -30,6 +31,23 @@ public class AccountTests : JobTestBase
         Assert.IsType<AccountPage>(Phone.CurrentPage);
         Assert.Contains("Téléphone · +32470123456", screen);
         Assert.Equal("+32470123456", Store.Accounts[UserName].Phone);
+        // The tapped row's flash ends on the background its style gives.
+        Assert.All(Phone.CurrentPage.GetVisualTreeDescendants().OfType<ClickableStackLayout>(), row => Assert.Equal(Colors.Transparent, row.BackgroundColor));
+    }
+
+    [Fact]
+    public void APhoneNumberTheServerRefusesIsNotStored()
+    {
+        OpenAccount();
+        // The session has expired on the server.
+        lock (Store)
+            Store.RevokeTokens(UserName);
+
+        Run("tap Téléphone", "type phone 687654321", "tap Enregistrer");
+
+        Assert.Equal(Strings.error_generic, Dialogs.Top?.Message);
+        Assert.Equal("+33612345678", Store.Accounts[UserName].Phone);
+        Assert.Equal("+33612345678", Preferences.Get("phone_number", null));
     }
 
     [Fact]

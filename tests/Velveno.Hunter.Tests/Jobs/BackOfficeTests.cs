@@ -48,6 +48,7 @@ public class BackOfficeTests : JobTestBase
         await accounts.DeleteController("garde.somme");
 
         Assert.Null((await accounts.AuthenticateController("garde.somme", "Garde2026")).AccessToken);
+        await Assert.ThrowsAsync<HttpRequestException>(() => accounts.DeleteController("garde.somme"));
         var hunter = await accounts.GetHunter(Login, new DateTime(1980, 3, 15));
         Assert.Equal(("Jean", "Dupont"), (hunter.FirstName, hunter.LastName));
         Assert.Null(await accounts.GetHunter(Login, new DateTime(1980, 3, 16)));

@@ -44,6 +44,9 @@ public abstract class JobTestBase : IAsyncLifetime
 
     protected PhoneOptions Options { get; } = new();
 
+    /// <summary>The server goes down while the phone stays online.</summary>
+    protected Task StopServerAsync() => server.StopAsync();
+
     protected Phone StartPhone() => Phone = PhoneHost.Phone.Start(MauiProgram.CreateMauiApp, DataDir, Options);
 
     /// <summary>Runs the commands one by one and returns the screen after the last.</summary>

@@ -72,5 +72,12 @@ public class PasswordResetTests : JobTestBase
         Run("answer Ok", "type Nouveau 654321", "type Confirmez 654320", "tap Valider");
         Assert.Equal(Strings.create_account_error_password_mismatch, Dialogs.Top?.Message);
         Assert.Equal(Password, Store.Accounts[UserName].Password);
+
+        // The SMS step's token has expired meanwhile: the server refuses the new password.
+        lock (Store)
+            Store.RevokeTokens(UserName);
+        Run("answer Ok", "type Confirmez 654321", "tap Valider");
+        Assert.Equal(Strings.error_generic, Dialogs.Top?.Message);
+        Assert.Equal(Password, Store.Accounts[UserName].Password);
     }
 }

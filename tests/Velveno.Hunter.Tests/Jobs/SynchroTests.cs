@@ -110,6 +110,17 @@ public class SynchroTests : JobTestBase
     }
 
     [Fact]
+    public async Task ASyncWithTheServerDownFails()
+    {
+        SignIn();
+        var before = LastSync();
+        await StopServerAsync();
+
+        Assert.False(await SyncAsync());
+        Assert.Equal(before, LastSync());
+    }
+
+    [Fact]
     public void TheSyncTimerStartsAgainOnceBackOnline()
     {
         SignIn();

@@ -111,6 +111,22 @@ public class TakeDetailsTests : JobTestBase
     }
 
     [Fact]
+    public async Task APushWhileATakeWithoutSamplesIsShownOpensTheSampledTake()
+    {
+        SignIn();
+        HistoryTests.Declare(Run, "Oiseaux de passage", "Bécasse des bois", 2, "80 - Somme");
+        var id = (await Resolver.Resolve<SQLiteAsyncConnection>().Table<Declaration>().FirstAsync()).Id;
+        HistoryTests.Declare(Run, "Petit gibier sédentaire", "Perdrix grise", 1, "80 - Somme");
+        Run("tap Historique", "tap Perdrix grise");
+
+        var screen = Run($"notify {id} 1");
+
+        Assert.Empty(Phone.Errors);
+        Assert.Equal(id, Shown.DeclarationId);
+        Assert.Contains("N° 1", screen);
+    }
+
+    [Fact]
     public async Task ThePushMessageOpensTheTakesDetails()
     {
         SignIn();

@@ -86,8 +86,8 @@ public class MainActivity : MauiAppCompatActivity
         {
             var channel = new NotificationChannel(Channel_ID, "FCM Notifications", NotificationImportance.High);
             channel.EnableVibration(true);
-            // The pattern is wait 200 ms, vibrate 0 ms, wait 200 ms.
-            channel.SetVibrationPattern(new long[] { 200, 0, 200 });
+            // The pattern is wait 200 ms, vibrate 200 ms, wait 200 ms.
+            channel.SetVibrationPattern(new long[] { 200, 200, 200 });
             var manager = (NotificationManager)GetSystemService(NotificationService);
             manager.CreateNotificationChannel(channel);
         }

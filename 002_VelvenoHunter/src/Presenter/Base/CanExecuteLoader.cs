@@ -23,15 +23,15 @@ public class CanExecuteLoader : DordeVan.Mobile.Maui.Infrastructure.ILoadingHand
         // The inner handler may be null. The overlay is then skipped, but the gate still toggles.
         loadingHandler?.StartLoading();
         this.canExecute = false;
-        // This call only re-evaluates CanExecute and returns its result.
-        this.Command.CanExecute(null);
+        // Bound controls read CanExecute again and disable or enable themselves.
+        this.Command.NotifyCanExecuteChanged();
     }
 
     public void StopLoading()
     {
         loadingHandler?.StopLoading();
         this.canExecute = true;
-        this.Command.CanExecute(null);
+        this.Command.NotifyCanExecuteChanged();
     }
 
     public bool CanExecute()

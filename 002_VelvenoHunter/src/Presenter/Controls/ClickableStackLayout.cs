@@ -17,13 +17,13 @@ public class ClickableStackLayout : StackLayout
 
   public ClickableStackLayout()
   {
-    // Captured once at construction, so a background set later is replaced by this value after
-    // every tap.
-    var defaultColor = BackgroundColor;
+    // Captured at the first tap, once XAML and styles have set the background.
+    Color defaultColor = null;
     GestureRecognizers.Add(new TapGestureRecognizer()
     {
       Command = new Command(async () =>
       {
+        defaultColor ??= BackgroundColor;
         BackgroundColor = defaultColor;
         // Flash sequence: reset, highlight after 75 ms, restore 150 ms later, about 225 ms in all;
         // colour changes go through the dispatcher because the delays run off the UI thread.

@@ -198,6 +198,7 @@ public partial class CameraViewModel : HunterPageViewModelBase
             shapePictureManager.SwitchSelection();
 
             ApplyCurrentShapePictureValues();
+            Selection = Selection == TwoChoicesSelection.LEFT ? TwoChoicesSelection.RIGHT : TwoChoicesSelection.LEFT;
             OnPropertyChanged(nameof(Selection));
 
             // The camera is reopened before the state changes, so handlers see the previous state
