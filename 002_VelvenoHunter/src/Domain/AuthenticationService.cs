@@ -221,7 +221,9 @@ public class AuthenticationService
         {
             
 
-            await SaveUserInformationsFromToken(accessTokenResult, login, birthday, password);
+            // This call is not awaited, so the preferences and stored credentials may still be
+            // being written when the method returns.
+            SaveUserInformationsFromToken(accessTokenResult, login, birthday, password);
             logService.SetUserId(login);
             await SaveTokensInformations(DateTime.Now, accessTokenResult.AccessToken, accessTokenResult.AccessTokenExpiresIn, accessTokenResult.RefreshToken, accessTokenResult.IntervalBetweenTwoConnections);
             return AuthentificationResult.Authenticate;

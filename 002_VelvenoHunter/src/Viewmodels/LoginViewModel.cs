@@ -159,7 +159,8 @@ namespace Velveno.Hunter.Viewmodels
                 // Seasons turn over on 1 July. The stored login is cleared when the last login
                 // falls in an earlier season, e.g. last login in March 2024 and now August 2024,
                 // or last login in May 2023 and now March 2024.
-                if (QuotaService.IsSeasonDifferent(curentDatetime, oldDate))
+                if ((curentDatetime.Month >= 7 ? curentDatetime.Year : curentDatetime.Year - 1) >
+                    (oldDate.Month >= 7 ? oldDate.Year : oldDate.Year - 1))
                 {
                     Login = null;
                     BirthDayDate = new DateTime(1985, 1, 1);

@@ -100,7 +100,8 @@ public class QuotaService
     /// </summary>
     public static bool IsSeasonDifferent(DateTime currentDatetime, DateTime dateTime)
     {
-        return (currentDatetime.Month >= 7 ? currentDatetime.Year : currentDatetime.Year - 1)
-            > (dateTime.Month >= 7 ? dateTime.Year : dateTime.Year - 1);
+        return currentDatetime.Month >= 7 && dateTime.Month <= 6 && dateTime.Year == currentDatetime.Year
+            || currentDatetime.Year > dateTime.Year && currentDatetime.Month >= 7
+            || currentDatetime.Year > dateTime.Year && dateTime.Month <= 6;
     }
 }
