@@ -127,7 +127,7 @@ public static partial class MauiAppBuilderExtensions
         {
             // Runs the async package-file open on a thread-pool thread and blocks until the stream
             // is available.
-            var fileStreamTask = Task.Run(Tss);
+            var fileStreamTask = Task.Run(OpenAppSettingsAsync);
             fileStreamTask.Wait();
             // The stream is disposed when the method ends. AddJsonStream has already read it
             // during Build.
@@ -140,7 +140,7 @@ public static partial class MauiAppBuilderExtensions
             // GetRequiredSection throws if "AppConfig" is absent. That failure, like a missing
             // file, lands in the catch and stops the startup.
             var appConfig = config
-                .GetRequiredSection("AppConfig")
+                .GetRequiredSection(DefaultAppConfig.AppConfigSection)
                 .Get(appConfigType);
 
             // Register Configuration Model in DI
@@ -157,5 +157,5 @@ public static partial class MauiAppBuilderExtensions
         return mauiAppBuilder;
     }
 
-    private static Task<System.IO.Stream> Tss() => FileSystem.Current.OpenAppPackageFileAsync("appsettings.json");
+    private static Task<System.IO.Stream> OpenAppSettingsAsync() => FileSystem.Current.OpenAppPackageFileAsync("appsettings.json");
 }

@@ -15,7 +15,7 @@ public class NavigationService : INavigationService
 	private readonly IAppShellFactory appShellFactory;
 
 	private bool isShell = false;
-	private bool shelIsDisplayingPopup = false;
+	private bool shellIsDisplayingPopup = false;
 	private string rootRoute;
 
 	public bool IsShell => isShell;
@@ -225,7 +225,7 @@ public class NavigationService : INavigationService
 
 		// Set before showing, so IsPopupDisplayed reports true at once and a second ShowPopup call
 		// returns null.
-		this.shelIsDisplayingPopup = true;
+		this.shellIsDisplayingPopup = true;
 
 		Shell.Current.ShowPopup(view);
 
@@ -235,7 +235,7 @@ public class NavigationService : INavigationService
 	void OnShellPopupClosed(object sender, CommunityToolkit.Maui.Core.PopupClosedEventArgs e)
 	{
 		// Clears the flag and unhooks, so a closed popup leaves no handler behind.
-		shelIsDisplayingPopup = false;
+		shellIsDisplayingPopup = false;
 		(sender as Popup).Closed -= OnShellPopupClosed;
 	}
 
@@ -254,7 +254,7 @@ public class NavigationService : INavigationService
 	{
 		// A non-empty modal stack also counts as a displayed popup.
 		if (Application.Current.MainPage != null && Application.Current.MainPage.Navigation.ModalStack.Count > 0 ||
-			shelIsDisplayingPopup)
+			shellIsDisplayingPopup)
 			return true;
 
 		return false;
@@ -320,7 +320,7 @@ public class NavigationService : INavigationService
 
 		if (!string.IsNullOrEmpty(backTo))
 		{
-			return Shell.Current.GoToAsync(backTo, parameters); ;
+			return Shell.Current.GoToAsync(backTo, parameters);
 		}
 		return Task.CompletedTask;
 	}

@@ -28,7 +28,7 @@ public class QRCodeService : IQRCodeService
 
     public QRCodeService(IConfiguration configuration)
     {
-        var cfg = configuration.GetRequiredSection("AppConfig").Get<DefaultAppConfig>();
+        var cfg = configuration.GetRequiredSection(DefaultAppConfig.AppConfigSection).Get<DefaultAppConfig>();
 
         this.publicKey = cfg.Qr.PublicKey;
         this.privateKey = cfg.Qr.PrivateKey;
@@ -45,10 +45,10 @@ public class QRCodeService : IQRCodeService
         var uriRefClient = this.baseUri + "/";
         if (url.StartsWith(uriRefClient))
         {
-            var urlTocken = url.Substring(uriRefClient.Length);
-            var key = urlTocken.Split('_')[0];
-            var iv = urlTocken.Split('_')[1];
-            var value = urlTocken.Split('_')[2];
+            var urlToken = url.Substring(uriRefClient.Length);
+            var key = urlToken.Split('_')[0];
+            var iv = urlToken.Split('_')[1];
+            var value = urlToken.Split('_')[2];
 
             var symKey = DecryptAsymetric(key, this.privateKey);
             var decryptValue = this.DecryptSymetric(value, symKey, Convert.FromBase64String(iv));
@@ -141,13 +141,13 @@ public class QRCodeService : IQRCodeService
         }
     }
 
-    private string EncryptASymetric(byte[] encryptedKey, string publicKey)
+    private string EncryptASymetric(byte[] symKey, string publicKey)
     {
         using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
         {
             var bytesPublicKey = Convert.FromBase64String(publicKey);
             rsa.ImportCspBlob(bytesPublicKey);
-            return Convert.ToBase64String(rsa.Encrypt(encryptedKey, true));
+            return Convert.ToBase64String(rsa.Encrypt(symKey, true));
         }
     }
     #endregion Asymetric Methods
