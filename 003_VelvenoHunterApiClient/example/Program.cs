@@ -1,6 +1,6 @@
 // Example of the back-office calls of Velveno.Hunter.Api.Client: the admin clients that the phone
 // app never calls (reference data, groupings, hunter authorizations, AI results, reporting).
-// It runs them against a hunter API, the stand-in server by default, and prints what comes back.
+// It runs them against the hunter API at BASE_URL, such as the stand-in server, and prints what comes back.
 //
 //   dotnet run --project 003_VelvenoHunterApiClient/example -- BASE_URL COMMAND [ARGS]
 //
@@ -98,9 +98,9 @@ namespace Velveno.Hunter.Api.Client.Example
             }
 
             var huntingModeGroupingClient = new HuntingModeGroupingClient(client);
-            foreach (var huntingModes in data.HuntingModeGroupings)
+            foreach (var huntingModeGrouping in data.HuntingModeGroupings)
             {
-                await huntingModeGroupingClient.InsertOrUpdate(huntingModes);
+                await huntingModeGroupingClient.InsertOrUpdate(huntingModeGrouping);
             }
 
             var speciesGroupingClient = new SpeciesGroupingClient(client);
@@ -110,9 +110,9 @@ namespace Velveno.Hunter.Api.Client.Example
             }
 
             var quotaClient = new QuotaClient(client);
-            foreach (var quotas in data.Quotas)
+            foreach (var groupingQuotas in data.Quotas)
             {
-                await quotaClient.InsertOrUpdate(quotas.ReferenceId, quotas.Quotas, quotas.DepartmentCode);
+                await quotaClient.InsertOrUpdate(groupingQuotas.ReferenceId, groupingQuotas.Quotas, groupingQuotas.DepartmentCode);
             }
 
             var appVersionClient = new AppVersionClient(client);

@@ -72,9 +72,9 @@ namespace Velveno.Hunter.Api.Client
         /// The string is sent unchanged but labelled as JSON, so callers must pass valid JSON or an
         /// empty body.
         /// </summary>
-        public async Task<HttpResponseMessage> PostAsync(string requestUri, string str)
+        public async Task<HttpResponseMessage> PostAsync(string requestUri, string body)
         {
-            return await httpClient.PostAsync(requestUri, new StringContent(str, Encoding.UTF8, "application/json"));
+            return await httpClient.PostAsync(requestUri, new StringContent(body, Encoding.UTF8, "application/json"));
         }
         
         public async Task<HttpResponseMessage> PutAsync<TBody>(string requestUri, TBody body)

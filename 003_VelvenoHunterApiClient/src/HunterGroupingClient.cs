@@ -28,8 +28,8 @@ namespace Velveno.Hunter.Api.Client
             // A null department code drops that path segment; an empty string would leave a double
             // slash.
             var result = departmentCode != null ?
-                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/{departmentCode}?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false) :
-                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false);
+                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/{departmentCode}?{(authorizationDate != null ? "authorizationDate=" + ConvertToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false) :
+                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}?{(authorizationDate != null ? "authorizationDate=" + ConvertToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false);
 
             // An error status throws an HttpRequestException; a literal null returns null.
             result.EnsureSuccessStatusCode();
@@ -40,7 +40,7 @@ namespace Velveno.Hunter.Api.Client
         /// Uses the JSON date format, quotes stripped, then URL-encodes it so characters such as
         /// ":" and "+" survive the query string.
         /// </summary>
-        private static string ConverToString(DateTime authorizationDate)
+        private static string ConvertToString(DateTime authorizationDate)
         {
             return HttpUtility.UrlEncode(JsonConvert.SerializeObject(authorizationDate).Trim('\"'));
         }
@@ -52,8 +52,8 @@ namespace Velveno.Hunter.Api.Client
         public async Task<HunterGroupingAuthorizationUpdate> Delete(int userId, int idReferenceSource, string departmentCode, int huntingModeId, DateTime? authorizationDate = null, int? lastHunterId = null)
         {
             var result = departmentCode != null ?
-                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/{departmentCode}/delete?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false) :
-                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/delete?{(authorizationDate != null ? "authorizationDate=" + ConverToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false);
+                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/{departmentCode}/delete?{(authorizationDate != null ? "authorizationDate=" + ConvertToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false) :
+                await httpClient.PostAsync($"/huntergrouping/{userId}/{idReferenceSource}/{huntingModeId}/delete?{(authorizationDate != null ? "authorizationDate=" + ConvertToString((DateTime)authorizationDate) + "&" : "")}{(lastHunterId != null ? $"lastHunterId={lastHunterId}&" : "")}", string.Empty).ConfigureAwait(false);
 
             result.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<HunterGroupingAuthorizationUpdate>(await result.Content.ReadAsStringAsync().ConfigureAwait(false));

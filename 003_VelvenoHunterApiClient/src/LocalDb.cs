@@ -6,7 +6,7 @@ using SQLite;
 namespace Velveno.Hunter.Api.Client
 {
     /// <inheritdoc />
-    public class LocalDb : Client.ILocalDb
+    public class LocalDb : ILocalDb
     {
         private readonly SQLiteAsyncConnection db;
 

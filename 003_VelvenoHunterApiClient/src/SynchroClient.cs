@@ -44,8 +44,8 @@ namespace Velveno.Hunter.Api.Client
             // When a mandatory newer version is stored locally, nothing is pushed or pulled and
             // the last sync time stays unchanged.
             if (await HasNewMandatoryAppVersion()) return;
-            (var beginSynchroResult, var by) = await this.BeginSynchro();
-            await Push(by);
+            (var beginSynchroResult, var lastClientSynchro) = await this.BeginSynchro();
+            await Push(lastClientSynchro);
             await PushPictures();
             await Pull(forcePull);
             // The server's begin date is sent back as the end marker. The device's own clock value
@@ -60,7 +60,7 @@ namespace Velveno.Hunter.Api.Client
         private async Task<bool> HasNewMandatoryAppVersion()
         {
             await PullAppVersions();
-            return this.currentBuild.HasValue && (await this.db.GetAppVersions(this.currentBuild.Value)).Any(uv => uv.IsMandatory);
+            return this.currentBuild.HasValue && (await this.db.GetAppVersions(this.currentBuild.Value)).Any(appVersion => appVersion.IsMandatory);
         }
 
         private async Task PullAppVersions()
@@ -70,15 +70,15 @@ namespace Velveno.Hunter.Api.Client
             var appVersions = JsonConvert.DeserializeObject<List<AppVersion>>(responseContent);
             // A null or non-array response body makes this loop throw, so the sync stops before
             // BeginSynchro.
-            foreach (var apvs in appVersions)
+            foreach (var appVersion in appVersions)
             {
-                if (apvs.IsDeleted)
+                if (appVersion.IsDeleted)
                 {
-                    await this.db.DeleteAsync(apvs);
+                    await this.db.DeleteAsync(appVersion);
                 }
                 else
                 {
-                    await this.db.InsertOrReplaceAsync(apvs);
+                    await this.db.InsertOrReplaceAsync(appVersion);
                 }
             }
         }
@@ -223,10 +223,10 @@ namespace Velveno.Hunter.Api.Client
         /// </summary>
         private async Task PushPictures()
         {
-            var declarations = await this.db.GetDeclarationPictures();
-            foreach (var declaration in declarations)
+            var pictures = await this.db.GetDeclarationPictures();
+            foreach (var picture in pictures)
             {
-                (MemoryStream firstMS, MemoryStream secondMS) = this.fileManager.GetFiles(declaration);
+                (MemoryStream firstMS, MemoryStream secondMS) = this.fileManager.GetFiles(picture);
                 using (var content = new MultipartFormDataContent())
                 {
                     // Either file may be absent, and a request may carry only one file or none.
@@ -239,7 +239,7 @@ namespace Velveno.Hunter.Api.Client
                                      {
                                          ContentLength = firstMS.Length
                                      }
-                            }, "firstFile", declaration.FirstFileName);
+                            }, "firstFile", picture.FirstFileName);
                     }
 
                     if (secondMS != null)
@@ -250,21 +250,21 @@ namespace Velveno.Hunter.Api.Client
                                      {
                                          ContentLength = secondMS.Length
                                      }
-                        }, "secondFile", declaration.SecondFileName);
+                        }, "secondFile", picture.SecondFileName);
                     }
 
-                    Console.WriteLine($"Sending the request to /declaration/{declaration.DeclarationId}/pictures");
-                    var response = await this.client.PostAsync($"/declaration/{declaration.DeclarationId}/pictures", content);
+                    Console.WriteLine($"Sending the request to /declaration/{picture.DeclarationId}/pictures");
+                    var response = await this.client.PostAsync($"/declaration/{picture.DeclarationId}/pictures", content);
                     if (response.IsSuccessStatusCode)
                     {
-                        Console.WriteLine($"{declaration.DeclarationId} has successfully sent its pictures");
-                        declaration.HasBeenSynchronized = true;
-                        await this.db.InsertOrReplaceAsync(declaration);
+                        Console.WriteLine($"{picture.DeclarationId} has successfully sent its pictures");
+                        picture.HasBeenSynchronized = true;
+                        await this.db.InsertOrReplaceAsync(picture);
                     }
                     else
                     {
-                        Console.WriteLine($"Request for {declaration.DeclarationId} failed with status {response.StatusCode}");
-                        Console.WriteLine($"Request for {declaration.DeclarationId} failed because {await response.Content.ReadAsStringAsync()}");
+                        Console.WriteLine($"Request for {picture.DeclarationId} failed with status {response.StatusCode}");
+                        Console.WriteLine($"Request for {picture.DeclarationId} failed because {await response.Content.ReadAsStringAsync()}");
                     }
                 }
             }
