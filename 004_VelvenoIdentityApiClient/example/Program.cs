@@ -1,6 +1,6 @@
 // Example of the back-office calls of Velveno.Identity.Api.Client: the controller accounts and
-// the account lookups, which the phone app never calls. It runs them against an identity API, the
-// stand-in server by default, and prints what comes back.
+// the account lookups, which the phone app never calls. It runs them against the identity API at
+// BASE_URL, such as the stand-in server, and prints what comes back.
 //
 //   dotnet run --project 004_VelvenoIdentityApiClient/example -- BASE_URL COMMAND [ARGS]
 //

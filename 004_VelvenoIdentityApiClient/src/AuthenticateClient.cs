@@ -155,7 +155,7 @@ namespace Velveno.Identity.Api.Client
 
       var requestContent = JsonConvert.SerializeObject(userCreate);
 
-      var response = await httpClient.PostAsync($"/account/controller/", new StringContent(requestContent, Encoding.UTF8, "application/json"));
+      var response = await httpClient.PostAsync("/account/controller/", new StringContent(requestContent, Encoding.UTF8, "application/json"));
 			var content = await response.Content.ReadAsStringAsync();
 
 			return JsonConvert.DeserializeObject<CreatedUser>(content);
@@ -164,9 +164,9 @@ namespace Velveno.Identity.Api.Client
 		/// <summary>
 		/// A refusal, such as an unknown login, throws an HttpRequestException.
 		/// </summary>
-		public async Task DeleteController(string username)
+		public async Task DeleteController(string login)
 		{
-			var response = await httpClient.PostAsync($"/account/delete/controller/{username}", new StringContent(""));
+			var response = await httpClient.PostAsync($"/account/delete/controller/{login}", new StringContent(""));
 			response.EnsureSuccessStatusCode();
 		}
 

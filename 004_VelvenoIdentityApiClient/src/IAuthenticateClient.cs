@@ -12,7 +12,7 @@ namespace Velveno.Identity.Api.Client
 		Task<AccessTokenResult> AuthenticateHunter(string login, DateTime birthday, string password);
 
 		/// <summary>
-		/// clientId is "hunter" or "controller" in the shown callers; the role specific methods
+		/// clientId is "hunter" or "controller"; the role specific methods
 		/// only fix that value.
 		/// </summary>
 		Task<AccessTokenResult> Authenticate(string clientId, string login, string password);

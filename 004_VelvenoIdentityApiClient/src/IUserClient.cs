@@ -8,6 +8,6 @@ namespace Velveno.Identity.Api.Client
     /// </summary>
     public interface IUserClient
     {
-        Task<DeleteUserResultCode> DeleteUser(string token, string username, DateTime birthday, string password);
+        Task<DeleteUserResultCode> DeleteUser(string token, string login, DateTime birthday, string password);
     }
 }

@@ -20,13 +20,13 @@ namespace Velveno.Identity.Api.Client
 			this.httpClient = httpClient;
 		}
 
-		public async Task<DeleteUserResultCode> DeleteUser(string token, string username, DateTime birthday, string password)
+		public async Task<DeleteUserResultCode> DeleteUser(string token, string login, DateTime birthday, string password)
 		{
       // Builds the same "login-yyyy-MM-dd" username used for hunter sign-in.
-      var clientId = $"{username}-{birthday:yyyy-MM-dd}";
+      var username = $"{login}-{birthday:yyyy-MM-dd}";
       var userDelete = new
       {
-        ClientId = clientId,
+        ClientId = username,
         CurrentHash = password,
         Type = "hunter"
       };
