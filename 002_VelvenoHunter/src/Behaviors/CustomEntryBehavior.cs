@@ -36,7 +36,7 @@ public class CustomEntryBehavior : Behavior<Entry>
     /// <summary>
     /// Lets the next focus pass once without the entry taking focus again.
     /// </summary>
-    public void IsExplicitFocusRequest()
+    public void MarkExplicitFocusRequest()
     {
         _explicitFocusRequest = true;
     }

@@ -443,6 +443,6 @@ public partial class DeclarationPage : HunterPageBase<DeclarationViewModel>
     /// </summary>
     private static object Localize(string key)
     {
-        return ((IMarkupExtension)new StringsExtension { Text = key }).ProvideValue(null);
+        return new StringsExtension { Text = key }.ProvideValue(null);
     }
 }

@@ -39,7 +39,7 @@ public partial class DeclarationPage : HunterPageBase<DeclarationViewModel>
     private void QtyEntry_Focused(object sender, FocusEventArgs e)
     {
         // mark explicit focus in behavior
-        this.entryBehavior.IsExplicitFocusRequest();
+        this.entryBehavior.MarkExplicitFocusRequest();
         // Clear text
         this.qtyEntry.Text = string.Empty;
     }

@@ -183,7 +183,7 @@ public partial class LoginPage : HunterPageBase<LoginViewModel>
 
         var faqLabel = new Label();
         faqLabel.SetValue(Label.TextProperty, Localized("common.label.faq"));
-        faqLabel.TextColor = new Color(1f, 1f, 1f, 1f);
+        faqLabel.TextColor = Colors.White;
         faqLabel.HorizontalTextAlignment = TextAlignment.Center;
         faqLabel.VerticalTextAlignment = TextAlignment.Center;
         faqLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
@@ -267,6 +267,6 @@ public partial class LoginPage : HunterPageBase<LoginViewModel>
     {
         // ProvideValue receives no service provider, so StringsExtension must resolve the key from
         // Text alone.
-        return ((IMarkupExtension)new StringsExtension { Text = key }).ProvideValue(null);
+        return new StringsExtension { Text = key }.ProvideValue(null);
     }
 }

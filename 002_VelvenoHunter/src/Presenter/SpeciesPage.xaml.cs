@@ -21,9 +21,9 @@ public partial class SpeciesPage : HunterPageBase<SpeciesViewModel>
     {
         // Shared by both lists. Clearing the selection lets the same species be tapped again; it
         // fires this handler once more, and the null-selection check ends that nested call.
-        if (sender is CollectionView cv && sender != null && cv.SelectedItem != null)
+        if (sender is CollectionView cv && cv.SelectedItem != null)
         {
-            ((CollectionView)sender).SelectedItem = null;
+            cv.SelectedItem = null;
             // These event args still hold the tapped item after the clear.
             if (e.CurrentSelection.First() is Species selectedSpecie)
             {

@@ -30,8 +30,8 @@ public partial class Loading : ContentView
     static void IsLoadingChanged(BindableObject bindable, object oldvalue, object newvalue)
     {
         var view = (Loading)bindable;
-        view.pageIsActive = (bool)newvalue;
-        view.IsVisible = view.pageIsActive;
+        view.isShown = (bool)newvalue;
+        view.IsVisible = view.isShown;
     }
 
     public bool IsLoading
@@ -40,7 +40,7 @@ public partial class Loading : ContentView
         set { SetValue(IsLoadingProperty, value); }
     }
 
-    private bool pageIsActive = false;
+    private bool isShown = false;
 
     /// <summary>
     /// Builds the overlay that DeclarationPage spans across both rows while IsLoading is set.
