@@ -49,13 +49,13 @@ namespace Velveno.Hunter
 
             // GetRequiredSection throws when "AppConfig" is absent, so a missing section stops
             // startup here rather than failing later with a null key.
-            var appConfig = configuration.GetRequiredSection("AppConfig").Get<AppConfig>();
+            var appConfig = configuration.GetRequiredSection(nameof(AppConfig)).Get<AppConfig>();
             logService.Start(appConfig.CrashReportKey);
             // The stored id is applied only when non-empty, so crash reports from a first launch
             // carry no user id.
-            var guid = Preferences.Get(GU_KEY, string.Empty);
-			if(!string.IsNullOrEmpty(guid))
-			    logService.SetUserId(guid);
+            var hunterId = Preferences.Get(GU_KEY, string.Empty);
+			if(!string.IsNullOrEmpty(hunterId))
+			    logService.SetUserId(hunterId);
 
             // Establecer el CurrentCulture
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(CultureInfo.CurrentUICulture.ToString());
@@ -67,11 +67,11 @@ namespace Velveno.Hunter
             // first page must be chosen before the constructor returns.
             var authTask = Task.Run(authenticationService.SilentAuthentication);
             authTask.Wait();
-            var userStillConnected = authTask.Result;
+            var authStatus = authTask.Result;
 
-            switch (userStillConnected)
+            switch (authStatus)
             {
-                // Only a connected user reaches HomePage; any status other than NeedToConnect goes
+                // Only a connected user reaches HomePage; any status other than NotConnected goes
                 // to LoginPage through the start service instead of plain navigation.
                 case AuthStatus.Connected:
                     appStartService.EnterIntoTheApp<HomePage>(true);
@@ -88,9 +88,9 @@ namespace Velveno.Hunter
             // never opens a declaration after sign-out.
             WeakReferenceMessenger.Default.Register<PushNotification>(this, async (r, m) =>
             {
-                var userStillConnected = await authenticationService.UserStillConnected();
+                var authStatus = await authenticationService.UserStillConnected();
 
-                if (userStillConnected == AuthStatus.Connected)
+                if (authStatus == AuthStatus.Connected)
                 {
                     // A missing or non-numeric value becomes null, and the declaration still opens
                     // without a target take.

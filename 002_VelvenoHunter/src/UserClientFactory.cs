@@ -25,7 +25,7 @@ public class UserClientFactory
     /// </summary>
     public object Create()
     {
-        var config = configuration.GetRequiredSection("AppConfig").Get<AppConfig>();
+        var config = configuration.GetRequiredSection(nameof(AppConfig)).Get<AppConfig>();
 
         // A new HttpClient is built on each call; headers are fixed at creation, so a later stored
         // id needs another Create.
@@ -40,11 +40,11 @@ public class UserClientFactory
 
         // An empty stored id means the device has no hunter id yet, so the HunterId header is left
         // off rather than sent blank.
-        var deviceId = Preferences.Get("id_gu", string.Empty);
+        var hunterId = Preferences.Get("id_gu", string.Empty);
 
-        if (!string.IsNullOrEmpty(deviceId))
+        if (!string.IsNullOrEmpty(hunterId))
         {
-            httpClient.DefaultRequestHeaders.Add("HunterId", deviceId);
+            httpClient.DefaultRequestHeaders.Add("HunterId", hunterId);
         }
 
         return new UserClient(httpClient);

@@ -46,8 +46,7 @@ public class MaskedBehavior : Behavior<CustomEntry>
         else
         {
             // The map stays empty here, so the insertion loop below adds no characters.
-            Dictionary<int, char> pos = new Dictionary<int, char>();
-            this.positions = pos;
+            this.positions = new Dictionary<int, char>();
         }
     }
 

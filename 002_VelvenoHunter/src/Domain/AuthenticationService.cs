@@ -38,7 +38,7 @@ public class AuthenticationService
         this.quotaService = quotaService;
         this.synchronizationService = synchronizationService;
         this.tokenDomain = tokenDomain;
-        appConfig = configuration.GetRequiredSection("AppConfig").Get<AppConfig>();
+        appConfig = configuration.GetRequiredSection(nameof(AppConfig)).Get<AppConfig>();
     }
 
     public async Task<AuthentificationResult> AuthenticateAsync(string login, DateTime birthday, string password)

@@ -11,8 +11,7 @@ public static class HttpExtensions
     {
         try
         {
-            var result = await task.ConfigureAwait(false);
-            return result;
+            return await task.ConfigureAwait(false);
         }
         catch (HttpRequestException)
         {

@@ -17,10 +17,10 @@ public class SQLiteFactory
         //https://learn.microsoft.com/fr-fr/dotnet/maui/data-cloud/database-sqlite?view=net-maui-7.0
 
         var dbPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Data.db");
-        var sqlLine = new SQLiteAsyncConnection(dbPath);
+        var connection = new SQLiteAsyncConnection(dbPath);
 
-        Task.WaitAll(new List<Task> { CreateTables(sqlLine) }.ToArray());
-        return sqlLine;
+        Task.WaitAll(CreateTables(connection));
+        return connection;
     }
     
 
@@ -28,21 +28,21 @@ public class SQLiteFactory
     /// CreateTableAsync also adds new columns to existing tables, so running it on every start
     /// keeps the schema current.
     /// </summary>
-    public async Task CreateTables(SQLiteAsyncConnection sqlLine)
+    public async Task CreateTables(SQLiteAsyncConnection connection)
     {
-        await sqlLine.CreateTableAsync<AppVersion>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<Declaration>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<Department>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<DeviceInformation>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<Grouping>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<HuntingMode>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<HuntingModeGrouping>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<Quota>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<Species>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<SpeciesCategory>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<SpeciesGrouping>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<DeclarationPicture>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<DeclarationDetails>().ConfigureAwait(false);
-        await sqlLine.CreateTableAsync<Calque>().ConfigureAwait(false);
+        await connection.CreateTableAsync<AppVersion>().ConfigureAwait(false);
+        await connection.CreateTableAsync<Declaration>().ConfigureAwait(false);
+        await connection.CreateTableAsync<Department>().ConfigureAwait(false);
+        await connection.CreateTableAsync<DeviceInformation>().ConfigureAwait(false);
+        await connection.CreateTableAsync<Grouping>().ConfigureAwait(false);
+        await connection.CreateTableAsync<HuntingMode>().ConfigureAwait(false);
+        await connection.CreateTableAsync<HuntingModeGrouping>().ConfigureAwait(false);
+        await connection.CreateTableAsync<Quota>().ConfigureAwait(false);
+        await connection.CreateTableAsync<Species>().ConfigureAwait(false);
+        await connection.CreateTableAsync<SpeciesCategory>().ConfigureAwait(false);
+        await connection.CreateTableAsync<SpeciesGrouping>().ConfigureAwait(false);
+        await connection.CreateTableAsync<DeclarationPicture>().ConfigureAwait(false);
+        await connection.CreateTableAsync<DeclarationDetails>().ConfigureAwait(false);
+        await connection.CreateTableAsync<Calque>().ConfigureAwait(false);
     }
 }

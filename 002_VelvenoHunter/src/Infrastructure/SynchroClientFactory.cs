@@ -48,7 +48,7 @@ public class SynchroClientFactory
         {
             DeviceId = new Guid(deviceIdStr),
 
-            // FCMToken seems broken after the first login. It run the BackgroundService.StartService()
+            // FCMToken seems broken after the first login. It run the BackgroundSynchro.StartService()
             // and the service set the value. But the first synchro has already run so it not taking the new value.
             FCMToken = Preferences.Get("fcmToken", null)
         };

@@ -83,16 +83,16 @@ public class ShareService : IShareService
         try
         {
             cachePath.Mkdirs();
-            var file2 = new Java.IO.File(cachePath, "shared_image.png");
+            var imageFile = new Java.IO.File(cachePath, "shared_image.png");
             // Create truncates the file, so a smaller image keeps none of the old one's bytes.
-            var streamImg = new System.IO.FileStream(file2.Path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+            var imageStream = new System.IO.FileStream(imageFile.Path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
             // PNG is lossless, so the quality value of 70 is ignored.
-            bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png!, 70, streamImg);
-            streamImg.Flush();
-            streamImg.Close();
+            bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png!, 70, imageStream);
+            imageStream.Flush();
+            imageStream.Close();
 
             // The authority must match the provider declared in the manifest.
-            uri = AndroidX.Core.Content.FileProvider.GetUriForFile(context, "com.mydomain.fileprovider", file2);
+            uri = AndroidX.Core.Content.FileProvider.GetUriForFile(context, "com.mydomain.fileprovider", imageFile);
         }
         catch (Exception ex) when (ex is Java.IO.IOException or System.IO.IOException or UnauthorizedAccessException)
         {

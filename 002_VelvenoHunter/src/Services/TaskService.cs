@@ -21,7 +21,7 @@ public class TaskService : ITaskService
         // been created.
         var builder = MainActivity.Instance.CreateJobBuilderUsingJobId<SynchroJobService>(1);
         builder.SetRequiredNetworkType(NetworkType.Any);
-        if ((int)Build.VERSION.SdkInt >= 26)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
         {
             builder.SetRequiresBatteryNotLow(true);
         }

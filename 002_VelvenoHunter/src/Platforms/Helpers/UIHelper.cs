@@ -8,11 +8,9 @@ public static class UIHelper
 {
     public static void ApplySystemWindowInsets(Android.Views.View view)
     {
-        int sdkInt = (int)Build.VERSION.SdkInt;
-
         // API 30 is the first level with WindowInsets.Type. Older versions keep the default inset
         // handling.
-        if (sdkInt >= 30)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
         {
             view.SetOnApplyWindowInsetsListener(new CustomWindowInsetsListener());
         }
@@ -25,8 +23,8 @@ public class CustomWindowInsetsListener : Java.Lang.Object, Android.Views.View.I
     {
         // All system bars except the status bar, so content still draws under the status bar but
         // is padded above the navigation bar.
-        int index = WindowInsets.Type.SystemBars() & ~WindowInsets.Type.StatusBars();
-        Android.Graphics.Insets insets = windowInsets.GetInsets(index);
+        int insetTypes = WindowInsets.Type.SystemBars() & ~WindowInsets.Type.StatusBars();
+        Android.Graphics.Insets insets = windowInsets.GetInsets(insetTypes);
         view.SetPadding(insets.Left, insets.Top, insets.Right, insets.Bottom);
         // The consumed insets are removed before passing them on, so child views do not pad a
         // second time.
