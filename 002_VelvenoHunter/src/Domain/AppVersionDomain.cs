@@ -5,7 +5,6 @@ using Velveno.Hunter.Presenter;
 using Velveno.Hunter.Presenter.Infrastructure;
 using SQLite;
 using System.Diagnostics.CodeAnalysis;
-using Location = Microsoft.Maui.Devices.DevicePlatform;
 
 namespace Velveno.Hunter.Domain;
 
@@ -73,11 +72,11 @@ public class AppVersionDomain
     private async Task UpdateAsync()
     {
         var packageSite = string.Empty;
-        if (DeviceInfo.Platform == Location.iOS)
+        if (DeviceInfo.Platform == DevicePlatform.iOS)
         {
             packageSite = "itms-apps://itunes.apple.com/app/id1434665762";
         }
-        else if (DeviceInfo.Platform == Location.Android)
+        else if (DeviceInfo.Platform == DevicePlatform.Android)
         {
             packageSite = "https://play.google.com/store/apps/details?id=com.velveno.hunter";
         }

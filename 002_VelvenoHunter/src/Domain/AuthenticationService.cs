@@ -158,7 +158,7 @@ public class AuthenticationService
     /// </summary>
     public async Task DisconnectAsync()
     {
-        DropDbTables();
+        ClearDbTables();
         string lastSeasonExecuted = await SecureStorageHelper.GetSecuredString("lastSeasonExecuted");
         SecureStorage.RemoveAll();
         await SecureStorage.Default.SetAsync("lastSeasonExecuted", lastSeasonExecuted);
@@ -167,11 +167,11 @@ public class AuthenticationService
     }
     public void ClearForCreation()
     {
-        DropDbTables();
+        ClearDbTables();
         Preferences.Set("firstLogin", true);
         Preferences.Set("season_of_last_declaration", (string?)null);
     }
-    private void DropDbTables()
+    private void ClearDbTables()
     {
         // Runs synchronously on the underlying connection and empties the rows while keeping the
         // table schemas.

@@ -73,17 +73,17 @@ public class DeclarationService
     /// </summary>
     public async Task<(HuntingModeCount, HuntingMode)> SelectSpecies(Species selectedSpecies)
     {
-        var groupigns = await db.Table<SpeciesGrouping>().Where(sg => sg.SpeciesId == selectedSpecies.Id).ToListAsync();
-        var groupingsId = groupigns.Select(sg => sg.GroupingId);
+        var speciesGroupings = await db.Table<SpeciesGrouping>().Where(sg => sg.SpeciesId == selectedSpecies.Id).ToListAsync();
+        var groupingsId = speciesGroupings.Select(sg => sg.GroupingId);
         var groupings = await db.Table<Grouping>().Where(g => groupingsId.Contains(g.Id)).ToListAsync();
-        var huntingModese = groupings.Select(g => g.HuntingModes);
-        var dd = huntingModese.ToList();
+        var huntingModesJson = groupings.Select(g => g.HuntingModes);
+        var huntingModesJsonList = huntingModesJson.ToList();
 
         HuntingModesId = new();
         // Each grouping stores its hunting modes as a JSON array of ids; the union across all
         // groupings of the species is kept without duplicates, so two groupings sharing a mode
         // count it once.
-        dd.ForEach(ids => HuntingModesId = HuntingModesId.Concat(JsonConvert.DeserializeObject<List<Guid>>(ids)).Distinct().ToList());
+        huntingModesJsonList.ForEach(ids => HuntingModesId = HuntingModesId.Concat(JsonConvert.DeserializeObject<List<Guid>>(ids)).Distinct().ToList());
 
         // More than one mode leaves SelectedHuntingMode unset so the caller must ask the user;
         // exactly one is looked up and stored; none yields Undefined.
@@ -308,12 +308,12 @@ public class DeclarationService
             }
         }
 
-        var history2 = history.Where(d => d.ShouldDisplaySampling);
+        var sampleRequired = history.Where(d => d.ShouldDisplaySampling);
 
 
         result.SampleRequired.LongName = "Photo en attente";
 
-        result.SampleRequired.AddRange(history2);
+        result.SampleRequired.AddRange(sampleRequired);
 
         // Items requiring sampling are moved out so each declaration appears in only one of the
         // two groups.
@@ -326,14 +326,12 @@ public class DeclarationService
 
     public async Task<HistoryDeclarationViewModel> GetDeclarationDetailAsync(Guid declarationId)
     {
-        var detail = (await declarationRepository.GetDeclarationsDetail(" where D.Id = ?", new object[] { declarationId })).FirstOrDefault();
-        return detail;
+        return (await declarationRepository.GetDeclarationsDetail(" where D.Id = ?", new object[] { declarationId })).FirstOrDefault();
     }
 
     public async Task<List<DeclarationDetails>> GetDetails(Guid declarationId)
     {
-        var details = await declarationRepository.GetDetails(declarationId);
-        return details;
+        return await declarationRepository.GetDetails(declarationId);
     }
     #endregion
 

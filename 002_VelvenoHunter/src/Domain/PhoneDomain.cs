@@ -21,18 +21,18 @@ public class PhoneDomain
             var phoneUtil = PhoneNumberUtil.GetInstance();
             var regions = new ObservableCollection<CountryPhone>();
 
-            // get all TLDs from SupportedRegions
-            var tldKeys = phoneUtil.GetSupportedRegions();
+            // get all region codes from SupportedRegions
+            var regionCodes = phoneUtil.GetSupportedRegions();
 
-            // use PhoneNumberUtil.getCountryCodeForRegion to get phone code for every TLD
-            foreach (var t in tldKeys)
+            // use PhoneNumberUtil.getCountryCodeForRegion to get phone code for every region
+            foreach (var regionCode in regionCodes)
             {
-                var countryCode = phoneUtil.GetCountryCodeForRegion(t);
+                var countryCode = phoneUtil.GetCountryCodeForRegion(regionCode);
 
                 regions.Add(new CountryPhone
                 {
                     Value = $"+{countryCode}",
-                    Text = $"{t} +{countryCode}"
+                    Text = $"{regionCode} +{countryCode}"
                 });
             }
 
