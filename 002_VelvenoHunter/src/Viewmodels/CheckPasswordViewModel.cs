@@ -53,8 +53,8 @@ public partial class CheckPasswordViewModel : HunterPageViewModelBase
         var (birthday, bdIsValid) = (DateTime.MinValue, false);
         try
         {
-            var bd = await SecureStorageHelper.GetSecuredString("birthday");
-            (birthday, bdIsValid) = (DateTime.ParseExact(bd, "dd/MM/yyyy", null), false);
+            var storedBirthday = await SecureStorageHelper.GetSecuredString("birthday");
+            (birthday, bdIsValid) = (DateTime.ParseExact(storedBirthday, "dd/MM/yyyy", null), false);
         }
         catch (ArgumentNullException e)
         {

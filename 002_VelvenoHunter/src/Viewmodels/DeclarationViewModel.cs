@@ -99,14 +99,14 @@ public partial class DeclarationViewModel : HunterBackViewModelBase
 
     public DeclarationViewModel(ILogService logService, IPopupService popupService,
         IPopupPageService popupPageService, INavigationService navigationService, IDateTimeService datetimeService,
-        QuotaService quotaService, DeclarationService declarationDomain, ILocationSettingsHelper locationSettingsHelper,
+        QuotaService quotaService, DeclarationService declarationService, ILocationSettingsHelper locationSettingsHelper,
         SpeciesRepository speciesRepository, ReferencialRepository departementRepository) : base(navigationService)
     {
         this.logService = logService;
         this.popupService = popupService;
         this.datetimeService = datetimeService;
         this.quotaService = quotaService;
-        this.declarationService = declarationDomain;
+        this.declarationService = declarationService;
         this.popupPageService = popupPageService;
         this.locationSettingsHelper = locationSettingsHelper;
         this.speciesRepository = speciesRepository;

@@ -66,9 +66,9 @@ public partial class HistoryDetailsViewModel : HunterPageViewModelBase
     /// The field is reassigned on each read, so the CanGive predicate is reevaluated only through
     /// the instance last handed out.
     /// </summary>
-    public IAsyncRelayCommand GiveCommand => givenCommand = new AsyncRelayCommand(GiveAsync, () => CanGive);
+    public IAsyncRelayCommand GiveCommand => giveCommand = new AsyncRelayCommand(GiveAsync, () => CanGive);
 
-    private IAsyncRelayCommand givenCommand;
+    private IAsyncRelayCommand giveCommand;
 
     public ICommand SelectWingCommand => selectWingCommand = GetSafeCommand(SelectWingAsync, null, nameof(SelectWingCommand));
 

@@ -191,10 +191,10 @@ namespace Velveno.Hunter.Viewmodels
                 bool isParameter = query.TryGetValue("HistoryParameter", out object historyParameter);
                 if (isParameter)
                 {
-                    HistoryParameter result = historyParameter as HistoryParameter;
-                    if (result != null)
+                    HistoryParameter parameter = historyParameter as HistoryParameter;
+                    if (parameter != null)
                     {
-                        ShouldDisplaySnackbar = result.ShouldDisplayBar;
+                        ShouldDisplaySnackbar = parameter.ShouldDisplayBar;
                     }
                     await ResetFilterAsync();
                 }

@@ -23,7 +23,7 @@ namespace Velveno.Hunter.Viewmodels
 {
     public partial class HomeViewModel : HunterPageViewModelBase
     {
-        private readonly DeclarationService declarationDomain;
+        private readonly DeclarationService declarationService;
         private readonly INavigationService navigationService;
         private readonly ISynchroClient synchroClient;
         private readonly AppVersionDomain appVersionDomain;
@@ -48,14 +48,14 @@ namespace Velveno.Hunter.Viewmodels
 
         public HomeViewModel(
             ISynchronizationService backgroundSynchro,
-            DeclarationService declarationDomain,
+            DeclarationService declarationService,
             MenuViewModel menuViewModel,
             INavigationService navigationService,
             ISynchroClient synchroClient,
             AppVersionDomain appVersionDomain,
             DeviceRepository deviceRepository)
         {
-            this.declarationDomain = declarationDomain;
+            this.declarationService = declarationService;
             this.navigationService = navigationService;
             this.synchroClient = synchroClient;
             this.MenuViewModel = menuViewModel;
@@ -75,9 +75,9 @@ namespace Velveno.Hunter.Viewmodels
             // change to the format makes the new-season popup show again once.
             string lastSeasonExecuted = await SecureStorageHelper.GetSecuredString("lastSeasonExecuted");
 
-            string isNewSeason = GetReference();
+            string currentSeason = GetReference();
 
-            if (lastSeasonExecuted != isNewSeason)
+            if (lastSeasonExecuted != currentSeason)
             {
 
                 // The season is saved before the popup is shown, so the popup appears only once
@@ -188,7 +188,7 @@ namespace Velveno.Hunter.Viewmodels
         private Task HandleSpeciesNavigation()
         {
             // Clears any leftover state from a previous declaration before a new one starts.
-            declarationDomain.ResetPublicProperties();
+            declarationService.ResetPublicProperties();
             return navigationService.NavigateToAsync<SpeciesPage, SpeciesPageParameters>(new SpeciesPageParameters { Mode = MasterDetailMode.New }, true);
         }
 

@@ -18,7 +18,7 @@ namespace Velveno.Hunter.Viewmodels
     {
         private readonly ReferencialRepository referencialRepository;
         private readonly INavigationService navigationService;
-        private readonly DeclarationService declarationDomain;
+        private readonly DeclarationService declarationService;
 
         private MasterDetailMode navMode;
         private Species species;
@@ -30,10 +30,10 @@ namespace Velveno.Hunter.Viewmodels
 
         public IAsyncRelayCommand SelectItemCommand => new AsyncRelayCommand(SelectItemAsync);
 
-        public HuntingModesViewModel(ReferencialRepository referencialRepository, INavigationService navigationService, DeclarationService declarationDomain)
+        public HuntingModesViewModel(ReferencialRepository referencialRepository, INavigationService navigationService, DeclarationService declarationService)
         {
             this.referencialRepository = referencialRepository;
-            this.declarationDomain = declarationDomain;
+            this.declarationService = declarationService;
             this.navigationService = navigationService;
         }
 
@@ -41,14 +41,14 @@ namespace Velveno.Hunter.Viewmodels
         {
             // Only the hunting modes whose ids DeclarationService holds for the current
             // declaration are loaded.
-            this.HuntingModes = (await referencialRepository.GetHuntingModes(this.declarationDomain.HuntingModesId)).ToObservable();
+            this.HuntingModes = (await referencialRepository.GetHuntingModes(this.declarationService.HuntingModesId)).ToObservable();
         }
 
         private async Task SelectItemAsync()
         {
             // The selection is stored on the shared DeclarationService before navigating, so
             // Filter mode can return with NavigateBack and the caller reads it from there.
-            this.declarationDomain.SelectedHuntingMode = this.SelectedHuntingMode;
+            this.declarationService.SelectedHuntingMode = this.SelectedHuntingMode;
             switch (navMode)
             {
                 // Si le modèle de déclaration est Simplifiée ou Simple

@@ -262,8 +262,8 @@ namespace Velveno.Hunter.Viewmodels
             // quota limit update and quota clearing happen only after a sync succeeds.
             Task.Run(async () =>
             {
-                var r = await backgroundSynchro.SynchroAsync(firstlogin);
-                if (!r)
+                var synchroSucceeded = await backgroundSynchro.SynchroAsync(firstlogin);
+                if (!synchroSucceeded)
                     return;
 
                 Preferences.Set("firstLogin", false);

@@ -127,8 +127,8 @@ public partial class QuotasViewModel : HunterBackViewModelBase
         {
             // A quota with a null or empty DepartmentCode counts as national. Every other quota
             // counts as departmental.
-            nationalSpecies = speciesQuotas.Where(qsvm => string.IsNullOrEmpty(qsvm.DepartmentCode)).ToObservable();
-            departmentalSpecies = speciesQuotas.Where(qsvm => !string.IsNullOrEmpty(qsvm.DepartmentCode)).ToObservable();
+            nationalSpecies = speciesQuotas.Where(quota => string.IsNullOrEmpty(quota.DepartmentCode)).ToObservable();
+            departmentalSpecies = speciesQuotas.Where(quota => !string.IsNullOrEmpty(quota.DepartmentCode)).ToObservable();
         }
 
         DeviceInformation deviceInformation = await deviceRepository.GetDeviceInformation(synchroClient.DeviceId);

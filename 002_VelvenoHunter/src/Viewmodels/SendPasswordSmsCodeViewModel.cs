@@ -74,7 +74,7 @@ namespace Velveno.Hunter.Viewmodels
             try
             {
                 var result = await authenticateClient.SendNewSmsCode(Login, BirthDayDate);
-                // A null result is treated the same as an Error result.
+                // A null result is treated the same as an InvalidGrant result.
                 if (result == null || result.Result == AuthenticationResultType.InvalidGrant)
                 {
                     IsLoading = false;

@@ -46,7 +46,7 @@ public partial class SpeciesViewModel : HunterBackViewModelBase
     [ObservableProperty]
     private bool isTabLastSpeciesVisible;
 
-    private readonly DeclarationService declarationDomain;
+    private readonly DeclarationService declarationService;
     private readonly SpeciesRepository speciesRepository;
     /// <summary>
     /// Set only from the SpeciesPageParameters query; defaults to the enum's zero value when the
@@ -54,11 +54,11 @@ public partial class SpeciesViewModel : HunterBackViewModelBase
     /// </summary>
     private MasterDetailMode currentMode;
 
-    public SpeciesViewModel(SpeciesRepository speciesRepository, INavigationService navigationService, DeclarationService declarationDomain)
+    public SpeciesViewModel(SpeciesRepository speciesRepository, INavigationService navigationService, DeclarationService declarationService)
         : base(navigationService)
     {
         this.speciesRepository = speciesRepository;
-        this.declarationDomain = declarationDomain;
+        this.declarationService = declarationService;
     }
 
     public IAsyncRelayCommand BackToSpeciesCommand => new AsyncRelayCommand(BackToSpeciesAsync);
@@ -186,7 +186,7 @@ public partial class SpeciesViewModel : HunterBackViewModelBase
     private Task BackToSpeciesAsync()
     {
         SelectedSpecies = null;
-        SelectedSpeciesCategory = null!;
+        SelectedSpeciesCategory = null;
 
         return Task.CompletedTask;
     }
@@ -224,7 +224,7 @@ public partial class SpeciesViewModel : HunterBackViewModelBase
     {
         // The returned hunting-mode count is discarded here; in Edit mode the page always goes
         // back to the declaration.
-        await this.declarationDomain.SelectSpecies(spe);
+        await this.declarationService.SelectSpecies(spe);
         var declarationPageParameters = new DeclarationPageParameters
         {
             SelectedSpecies = spe
@@ -235,19 +235,19 @@ public partial class SpeciesViewModel : HunterBackViewModelBase
 
     private async Task NavigateBackToHistoryFilters(Species spe)
     {
-        var spePageParameters = new HistoryFilterPageParameters
+        var historyFilterPageParameters = new HistoryFilterPageParameters
         {
             SelectedSpecies = spe
         };
 
-        await this.navigationService.NavigateBack(spePageParameters);
+        await this.navigationService.NavigateBack(historyFilterPageParameters);
     }
 
     private async Task NavigateToHuntingModeOrDeclaration(Species spe)
     {
         // The number of hunting modes decides whether the user picks a mode first or goes straight
         // to the declaration with the default mode.
-        var (count, defaultMode) = await this.declarationDomain.SelectSpecies(spe);
+        var (count, defaultMode) = await this.declarationService.SelectSpecies(spe);
 
         switch (count)
         {

@@ -9,9 +9,9 @@ public class CameraDataViewModel
 	/// Pairs a history declaration with a side string; the parameterless constructor leaves both
 	/// properties unset.
 	/// </summary>
-	public CameraDataViewModel(HistoryDeclarationViewModel vm, string side)
+	public CameraDataViewModel(HistoryDeclarationViewModel declaration, string side)
 	{
-		Declaration = vm;
+		Declaration = declaration;
 		Side		= side;
 	}
 

@@ -96,7 +96,7 @@ public partial class CameraViewModel : HunterPageViewModelBase
         currentSample = new();
         // Shown until InitAsync loads the species outline; it matches the default outline in
         // ShapePictureManager.
-        ShapeSource = $"tourterellesdesbois.png";
+        ShapeSource = "tourterellesdesbois.png";
         shapePictureManager = new ShapePictureManager(calqueRepository);
     }
 
